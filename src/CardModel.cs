@@ -14,6 +14,10 @@ public class CardModel : ICloneable {
 		RED,
 	}
 
+	public enum CardNumber {
+		NUM_A, NUM_2, NUM_3, NUM_4, NUM_5, NUM_6, NUM_7, NUM_8, NUM_9, NUM_10, NUM_J, NUM_Q, NUM_K,
+	}
+
 	static readonly char[] suitSigns = { '♦', '♣', '♥', '♠' };
 	static readonly char[] suitChars = { 'D', 'C', 'H', 'S' };
 	static readonly string[] numberStrs = { "A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K" };

@@ -141,7 +141,7 @@ public class DialogGameResultController : DialogController
     // are not capped at 59, so 3700 s becomes "61:40".
     _textTime.text = string.Format("{0:D2}:{1:D2}", timeSecs / 60, timeSecs % 60);
 
-    if (scoringMethod == ScoringMethod.Standard)
+    if (scoringMethod == ScoringMethod.STANDARD)
     {
       _textScore.text = string.Format("{0}", score);
     }
@@ -163,7 +163,7 @@ public class DialogGameResultController : DialogController
       bestScore = Prefs.Instance.GetInt(Prefs.GetBestScoreKey(scoringMethod));
     }
 
-    if (scoringMethod == ScoringMethod.Standard)
+    if (scoringMethod == ScoringMethod.STANDARD)
     {
       _textBestScore.text = string.Format("{0}", bestScore);
     }
@@ -443,7 +443,7 @@ public class DialogGameResultController : DialogController
     if (mIsVideoNeeded)
     {
       AdManager.GetInstance().AddRewardedVideoListener(OnRewardVideoStateChange);
-      AdManager.GetInstance().ShowRewardedVideo(AdManager.AdEntry.GameWinChestReward);
+      AdManager.GetInstance().ShowRewardedVideo(3);
     }
     else
     {

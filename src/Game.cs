@@ -104,7 +104,7 @@ public class Game : MonoBehaviour {
         // One-time global setup runs only for the first instance. Later instances still wire their
         // own view and UI below.
         if (sInstance == null) {
-            AppUtils.SendHostMessage(4400);
+            AppUtils.SendHostMessage(4400, 0, 0);
             ResourceController.GetInstance();
             LoadAllConfigs();
             sInstance = this;
@@ -1482,13 +1482,13 @@ public class Game : MonoBehaviour {
             int scoreDelta = 0;
             
             if (toPosition.containerType == ContainerType.FOUNDATION) {
-                if (fromPosition.containerType == ContainerType.WASTE) {
+                if (fromPosition.containerType == ContainerType.DECK) {
                     scoreDelta = 150;
                 } else if (fromPosition.containerType == ContainerType.TABLEAU) {
                     scoreDelta = 100;
                 }
             } else if (toPosition.containerType == ContainerType.TABLEAU) {
-                if (fromPosition.containerType == ContainerType.WASTE) {
+                if (fromPosition.containerType == ContainerType.DECK) {
                     scoreDelta = 50;
                 } else if (fromPosition.containerType == ContainerType.TABLEAU) {
                     // A tableau-to-tableau move scores only when the moved card's concat count
@@ -1527,7 +1527,7 @@ public class Game : MonoBehaviour {
         case ScoringMethod.STANDARD: {
             int scoreDelta = 0;
 
-            if (fromPosition.containerType == ContainerType.WASTE) {
+            if (fromPosition.containerType == ContainerType.DECK) {
                 scoreDelta = 15;
             } else if (fromPosition.containerType == ContainerType.TABLEAU) {
                 scoreDelta = 10;

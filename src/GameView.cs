@@ -877,7 +877,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
     public void StartGame(GameMode gm)
     {
         curGameMode = gm;
-        if (gm == GameMode.ONE_RUNS)
+        if (gm == GameMode.ONE_RUN)
         {
             drawCardsCount = 1;
         }

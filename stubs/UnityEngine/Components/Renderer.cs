@@ -1,0 +1,13 @@
+// Part of the engine stand-in: stands in for UnityEngine.Renderer (what draws an object; here data only).
+namespace UnityEngine {
+    public class Renderer : Component {
+        public bool enabled = true;
+        public string sortingLayerName = "Default";
+        public int sortingOrder;
+
+        /// <summary>The world box the renderer covers.</summary>
+        public virtual Bounds bounds {
+            get { return new Bounds(this.transform.position, Vector3.zero); }
+        }
+    }
+}

@@ -1,0 +1,53 @@
+// Engine stand-in: UnityEngine.Debug; every line goes through logSink with a prefix telling its kind.
+using System;
+
+namespace UnityEngine {
+    public static class Debug {
+        /// <summary>Where log lines go ("[log] ...", "[warning] ...", "[error] ...", "[exception] ..."); the console by default.</summary>
+        public static Action<string> logSink = Console.WriteLine;
+
+        static void Write(string prefix, object message) {
+            logSink?.Invoke(prefix + (message == null ? "Null" : message.ToString()));
+        }
+
+        public static void Log(object message) {
+            Write("[log] ", message);
+        }
+
+        public static void Log(object message, Object context) {
+            Write("[log] ", message);
+        }
+
+        public static void LogFormat(string format, params object[] args) {
+            Write("[log] ", string.Format(format, args));
+        }
+
+        public static void LogWarning(object message) {
+            Write("[warning] ", message);
+        }
+
+        public static void LogWarning(object message, Object context) {
+            Write("[warning] ", message);
+        }
+
+        public static void LogWarningFormat(string format, params object[] args) {
+            Write("[warning] ", string.Format(format, args));
+        }
+
+        public static void LogError(object message) {
+            Write("[error] ", message);
+        }
+
+        public static void LogError(object message, Object context) {
+            Write("[error] ", message);
+        }
+
+        public static void LogErrorFormat(string format, params object[] args) {
+            Write("[error] ", string.Format(format, args));
+        }
+
+        public static void LogException(Exception exception) {
+            Write("[exception] ", exception);
+        }
+    }
+}

@@ -1,0 +1,82 @@
+// Part of the engine stand-in: stands in for UnityEngine.WWW. The request (file:// or http(s)://) is made
+// in full when the object is built, so every run sees the same result at the same frame.
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+
+namespace UnityEngine {
+    public class WWW : CustomYieldInstruction, IDisposable {
+        private static readonly HttpClient sClient = new HttpClient();
+
+        private string mUrl;
+        private byte[] mBytes = new byte[0];
+        private string mError;
+
+        public WWW(string url) {
+            this.mUrl = url;
+            try {
+                if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) {
+                    string path = Uri.UnescapeDataString(url.Substring("file://".Length));
+                    if (File.Exists(path)) {
+                        this.mBytes = File.ReadAllBytes(path);
+                    } else {
+                        this.mError = "Couldn't open file " + path;
+                    }
+                } else {
+                    using (HttpResponseMessage response = sClient.GetAsync(url).GetAwaiter().GetResult()) {
+                        this.mBytes = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
+                        if (!response.IsSuccessStatusCode) {
+                            this.mError = (int)response.StatusCode + " " + response.ReasonPhrase;
+                        }
+                    }
+                }
+            } catch (Exception e) {
+                this.mError = e.Message;
+            }
+        }
+
+        public string url {
+            get { return this.mUrl; }
+        }
+
+        public override bool keepWaiting {
+            get { return false; }
+        }
+
+        public bool isDone {
+            get { return true; }
+        }
+
+        public float progress {
+            get { return 1f; }
+        }
+
+        /// <summary>Null when the request succeeded.</summary>
+        public string error {
+            get { return this.mError; }
+        }
+
+        public byte[] bytes {
+            get { return this.mBytes; }
+        }
+
+        /// <summary>The body as UTF-8 text (a byte-order mark dropped).</summary>
+        public string text {
+            get { return new StreamReader(new MemoryStream(this.mBytes), Encoding.UTF8, true).ReadToEnd(); }
+        }
+
+        /// <summary>A new texture from the body each time, named after the file.</summary>
+        public Texture2D texture {
+            get {
+                var tex = new Texture2D(2, 2);
+                tex.LoadImage(this.mBytes);
+                tex.name = Path.GetFileNameWithoutExtension(this.mUrl.Split('?')[0]);
+                return tex;
+            }
+        }
+
+        public void Dispose() {
+        }
+    }
+}

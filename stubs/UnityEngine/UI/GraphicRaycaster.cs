@@ -1,0 +1,6 @@
+// Part of the engine stand-in: stands in for UnityEngine.UI.GraphicRaycaster. It marks a canvas that takes
+// pointer input; the driver presses UI objects directly (E2's EventSystem).
+namespace UnityEngine.UI {
+    public class GraphicRaycaster : MonoBehaviour {
+    }
+}

@@ -1,0 +1,5 @@
+// Part of the engine stand-in: stands in for UnityEngine.UI.MaskableGraphic.
+namespace UnityEngine.UI {
+    public abstract class MaskableGraphic : Graphic {
+    }
+}
