@@ -1028,7 +1028,7 @@ public class Game : MonoBehaviour {
             // was granted, even when the streak or bonus differs later.
             this.eliminateReward.Push(score);
             
-            if (this.gameView.isFinished) {
+            if (this.gameView.isFinished && this.currentState != State.RunningEnd) {
                 this.OnGameFinished();
             }
 

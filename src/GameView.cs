@@ -1826,12 +1826,12 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             Move(fromPosition, toPosition, animDoneCallback: () =>
             {
                 EliminateCards(fromPosition, toPosition, fromPosition != toPosition);
-            });
 
-            if (RemoveDeck0LastCard(fromPosition, toPosition))
-            {
-                UpdateButtonDrawState();
-            }
+                if (RemoveDeck0LastCard(fromPosition, toPosition))
+                {
+                    UpdateButtonDrawState();
+                }
+            });
         }
         else if (MoveResultCode.ErrorNotMovable == moveResult)
         {
@@ -3992,14 +3992,14 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
     {
         if ((cardA.containerType == ContainerType.DECK)
             && (cardA.col == 0)
-            && (mCards[(int)ContainerType.DECK][0].Count != 0))
+            && (mCards[(int)ContainerType.DECK][0].Count > 1))
         {
             return true;
         }
 
         if ((cardB.containerType == ContainerType.DECK)
             && (cardB.col == 0)
-            && (mCards[(int)ContainerType.DECK][0].Count != 0))
+            && (mCards[(int)ContainerType.DECK][0].Count > 1))
         {
             return true;
         }

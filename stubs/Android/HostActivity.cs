@@ -44,8 +44,11 @@ namespace AndroidHost {
         public void sendMessage(int what, int arg1, int arg2, string extra) {
             switch (what) {
             case 4400: // version config request
-                Reply("Game", "HandleMessage", 4402, BuildConfig.VERSION_CODE, 0,
-                    HostConfig.Get("version").ToJsonString(sJsonOptions));
+                // Unanswered while host.json's "version" is null (config unavailable), so a launch pops no "latest version" dialog.
+                if (HostConfig.Get("version") != null) {
+                    Reply("Game", "HandleMessage", 4402, BuildConfig.VERSION_CODE, 0,
+                        HostConfig.Get("version").ToJsonString(sJsonOptions));
+                }
                 break;
             case 4300: // load virtual module arg1 from source type arg2
                 if (HostConfig.GetBool("ads", "fill")) {

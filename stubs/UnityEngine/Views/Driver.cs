@@ -208,13 +208,16 @@ namespace UnityEngine {
             return partial;
         }
 
-        /// <summary>The topmost enabled SpriteRenderer on an active object showing a sprite of that name.</summary>
+        /// <summary>
+        /// The topmost enabled SpriteRenderer on an active object showing a sprite of that name; one that takes
+        /// presses (has a collider) wins over a passing copy without one, such as a hint's ghost card.
+        /// </summary>
         static GameObject FindSprite(string name) {
             GameObject best = null;
             foreach (GameObject go in EventSystem.LiveObjects()) {
                 SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
                 if (sr != null && sr.enabled && sr.sprite != null && sr.sprite.name == name && sr.color.a > 0f
-                    && (best == null || !EventSystem.IsAbove(best, go))) {
+                    && (best == null || Beats(go, best))) {
                     best = go;
                 }
             }
@@ -222,6 +225,11 @@ namespace UnityEngine {
                 throw new ArgumentException("no visible sprite " + name);
             }
             return best;
+        }
+
+        static bool Beats(GameObject go, GameObject best) {
+            bool pressable = ColliderOf(go) != null;
+            return pressable != (ColliderOf(best) != null) ? pressable : !EventSystem.IsAbove(best, go);
         }
 
         static void DumpObject(Transform t, int depth, StringBuilder sb) {
