@@ -76,6 +76,8 @@ public static class Program {
         if (Application.quitRequested) {
             Console.WriteLine("(the game quit)");
         }
+        // Closing the app keeps what the game set, as Unity writes PlayerPrefs on quit.
+        PlayerPrefs.Save();
         return 0;
     }
 

@@ -50,7 +50,7 @@ public class DialogUseRefillController : DialogController {
                 break;
             // Despite the name, this type shows the OK button and refills without a video.
             case Type.DeadHintWatchVideo:
-                message.text = "NO USEFUL MOVE DECTECTED. DO YOU WANT TO REFILL THE STOCKPILE?";
+                message.text = "NO USEFUL MOVE DETECTED. DO YOU WANT TO REFILL THE STOCKPILE?";
                 this.btnPlayRewardVideo.gameObject.SetActive(false);
                 this.btnOk.gameObject.SetActive(true);
                 break;
@@ -100,9 +100,6 @@ public class DialogUseRefillController : DialogController {
 
         if (type == Type.WingBoxWatchVideoAndGetMagicStick)
         {
-            // The "4" and "2" tags match the values passed to ShowRewardedVideo for these types.
-            AppUtils.Upload103("solitaire_video_start", extra, "4", arg1);
-
             if (onVideoFinished != null)
             {
                 onVideoFinished();
@@ -114,7 +111,6 @@ public class DialogUseRefillController : DialogController {
         }
         else
         {
-            AppUtils.Upload103("solitaire_video_start", extra, "2", arg1);
             this.game.UseRefill();
         }
 

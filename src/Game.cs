@@ -755,6 +755,7 @@ public class Game : MonoBehaviour {
         this.gameView.ShowMaskAndFlicker();
         mCanEliminateAnyCard = true;
         this.magicStickCount -= 1;
+        this.UpdateButtonMagicStickState();
     }
 
     public void OnClickButtonMagicStick() {
@@ -1028,7 +1029,7 @@ public class Game : MonoBehaviour {
             // was granted, even when the streak or bonus differs later.
             this.eliminateReward.Push(score);
             
-            if (this.gameView.isFinished && this.currentState != State.RunningEnd) {
+            if (this.currentState != State.RunningEnd && this.gameView.isFinished) {
                 this.OnGameFinished();
             }
 

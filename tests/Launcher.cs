@@ -1,0 +1,59 @@
+// Starts the game as a person does: the built player (copied beside the tests) in a process of its own,
+// on a data folder of the test's own, playing a script of commands.
+using System;
+using System.Diagnostics;
+using System.IO;
+
+/// <summary>One player's data folder and the launches of the game on it.</summary>
+public sealed class Launcher : IDisposable {
+    static readonly string Root = FindRoot(AppContext.BaseDirectory);
+
+    public readonly string Data = Path.Combine(Path.GetTempPath(), "solitaire-test-" + Guid.NewGuid().ToString("N"));
+
+    /// <summary>
+    /// Runs <c>dotnet Player.dll [--fresh] --data DIR script</c> with the commands as the script and returns
+    /// what it printed. Without <paramref name="fresh"/> the folder's progress is kept (a later launch).
+    /// </summary>
+    public Session Launch(bool fresh, params string[] commands) {
+        string script = this.Data + ".txt";
+        File.WriteAllText(script, string.Join("\n", commands) + "\n");
+        ProcessStartInfo info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet") {
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        };
+        info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Player.dll"));
+        if (fresh) {
+            info.ArgumentList.Add("--fresh");
+        }
+        info.ArgumentList.Add("--data");
+        info.ArgumentList.Add(this.Data);
+        info.ArgumentList.Add(script);
+        info.Environment["SOLITAIRE_ROOT"] = Root;
+        using (Process p = Process.Start(info)) {
+            var errors = p.StandardError.ReadToEndAsync();
+            string output = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            File.Delete(script);
+            return new Session(output + errors.Result);
+        }
+    }
+
+    /// <summary>Writes the saved values (the PlayerPrefs file) that the next launch reads.</summary>
+    public void SavePrefs(string json) {
+        Directory.CreateDirectory(this.Data);
+        File.WriteAllText(Path.Combine(this.Data, "playerprefs.json"), json);
+    }
+
+    public void Dispose() {
+        if (Directory.Exists(this.Data)) {
+            Directory.Delete(this.Data, true);
+        }
+    }
+
+    static string FindRoot(string dir) {
+        while (!File.Exists(Path.Combine(dir, "Solitaire.sln"))) {
+            dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+        }
+        return dir;
+    }
+}
