@@ -80,10 +80,6 @@ public class Prefs {
         PlayerPrefs.Save();
     }
 
-    public static void DeleteAll() {
-        PlayerPrefs.DeleteAll();
-    }
-
     public ScoringMethod GetScoringMethod() {
         return (ScoringMethod)this.GetInt(KEY_SCORING_METHOD);
     }

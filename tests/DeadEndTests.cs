@@ -127,11 +127,7 @@ public class DeadEndHostTests {
 
     /// <summary>Launches with a copy of stubs/Android/host.json changed by <paramref name="change"/>.</summary>
     static Session LaunchWithHost(Action<JsonNode> change, params string[] commands) {
-        string dir = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(dir, "Solitaire.sln"))) {
-            dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-        }
-        JsonNode host = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "stubs", "Android", "host.json")));
+        JsonNode host = JsonNode.Parse(File.ReadAllText(Path.Combine(Launcher.Root, "stubs", "Android", "host.json")));
         change(host);
         string file = Path.Combine(Path.GetTempPath(), "solitaire-host-" + Guid.NewGuid().ToString("N") + ".json");
         File.WriteAllText(file, host.ToJsonString());

@@ -6,7 +6,8 @@ using System.IO;
 
 /// <summary>One player's data folder and the launches of the game on it.</summary>
 public sealed class Launcher : IDisposable {
-    static readonly string Root = FindRoot(AppContext.BaseDirectory);
+    /// <summary>The project root: the folder holding Solitaire.sln above the tests.</summary>
+    internal static readonly string Root = FindRoot(AppContext.BaseDirectory);
 
     public readonly string Data = Path.Combine(Path.GetTempPath(), "solitaire-test-" + Guid.NewGuid().ToString("N"));
 

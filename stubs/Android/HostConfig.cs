@@ -6,15 +6,11 @@ using UnityEngine;
 
 namespace AndroidHost {
     /// <summary>
-    /// Reads host.json once and keeps it until EngineLoop.Reset. SOLITAIRE_HOST_JSON names another
-    /// file; otherwise it is stubs/Android/host.json under the engine's project root.
+    /// Reads host.json once. SOLITAIRE_HOST_JSON names another file; otherwise it is
+    /// stubs/Android/host.json under the engine's project root.
     /// </summary>
     internal static class HostConfig {
         private static JsonNode sRoot;
-
-        static HostConfig() {
-            EngineLoop.onReset += () => sRoot = null;
-        }
 
         /// <summary>
         /// The node at the given path of keys, or null when any key is absent.

@@ -11,10 +11,6 @@ namespace AndroidHost {
         private static HttpListener sListener;
         private static string sBaseUrl;
 
-        static StoreFileServer() {
-            EngineLoop.onReset += Stop;
-        }
-
         /// <summary>
         /// Starts the server on its first use; returns its base address, ending with "/".
         /// </summary>
@@ -31,13 +27,6 @@ namespace AndroidHost {
                 HostConfig.Log("store file server at " + sBaseUrl + " from " + folder);
             }
             return sBaseUrl;
-        }
-
-        internal static void Stop() {
-            if (sListener != null) {
-                sListener.Close();
-                sListener = null;
-            }
         }
 
         /// <summary>

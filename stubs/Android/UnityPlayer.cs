@@ -7,11 +7,6 @@ namespace AndroidHost {
     internal class UnityPlayer {
         public static HostActivity currentActivity = new HostActivity();
 
-        static UnityPlayer() {
-            // A reset engine is a fresh start of the app.
-            EngineLoop.onReset += () => currentActivity = new HostActivity();
-        }
-
         /// <summary>
         /// Calls method on the active object of that name at the start of the next frame, as the
         /// real player does from the Java thread.

@@ -83,15 +83,6 @@ public static class IapManager {
         }
     }
 
-    /// <summary>
-    /// Tests only: forgets purchases, listeners and handles between tests.
-    /// </summary>
-    internal static void ResetForTest() {
-        sPurchased.Clear();
-        sListeners.Clear();
-        sHandles.Clear();
-    }
-
     private static void Notify(int id, bool purchased) {
         // A copy, since a listener may remove itself while being told.
         foreach (Action<int, bool> listener in sListeners.ToArray()) {

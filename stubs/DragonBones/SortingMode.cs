@@ -1,7 +1,6 @@
 // Stand-in for the DragonBones runtime: how an armature's slots are sorted when drawn.
 namespace DragonBones {
     public enum SortingMode {
-        SortByZ = 0,
-        SortByOrder = 1
+        SortByZ = 0
     }
 }

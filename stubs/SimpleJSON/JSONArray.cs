@@ -27,10 +27,6 @@ namespace SimpleJSON {
             get { return this.m_List.Count; }
         }
 
-        public override IEnumerable<JSONNode> Childs {
-            get { return this.m_List; }
-        }
-
         public override void Add(string aKey, JSONNode aItem) {
             this.m_List.Add(aItem);
         }

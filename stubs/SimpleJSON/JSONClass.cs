@@ -19,14 +19,6 @@ namespace SimpleJSON {
             get { return this.m_Dict.Count; }
         }
 
-        public IEnumerable<string> Keys {
-            get { return this.m_Dict.Keys; }
-        }
-
-        public override IEnumerable<JSONNode> Childs {
-            get { return this.m_Dict.Values; }
-        }
-
         /// <summary>Adds or replaces a member; an empty key gets a generated one, as the old library did.</summary>
         public override void Add(string aKey, JSONNode aItem) {
             if (string.IsNullOrEmpty(aKey)) {

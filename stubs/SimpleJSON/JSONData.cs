@@ -15,18 +15,6 @@ namespace SimpleJSON {
         public JSONData(string aData) : this(aData, true) {
         }
 
-        public JSONData(int aData) : this(aData.ToString(CultureInfo.InvariantCulture), false) {
-        }
-
-        public JSONData(float aData) : this(aData.ToString(CultureInfo.InvariantCulture), false) {
-        }
-
-        public JSONData(double aData) : this(aData.ToString(CultureInfo.InvariantCulture), false) {
-        }
-
-        public JSONData(bool aData) : this(aData ? "true" : "false", false) {
-        }
-
         internal JSONData(string aData, bool isString) {
             this.m_Data = aData;
             this.m_IsString = isString;

@@ -28,10 +28,6 @@ namespace SimpleJSON {
             get { return 0; }
         }
 
-        public virtual IEnumerable<JSONNode> Childs {
-            get { yield break; }
-        }
-
         public virtual void Add(string aKey, JSONNode aItem) {
         }
 
@@ -49,25 +45,6 @@ namespace SimpleJSON {
                 return int.TryParse(this.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : 0;
             }
             set { this.SetData(value.ToString(CultureInfo.InvariantCulture), false); }
-        }
-
-        public virtual float AsFloat {
-            get {
-                float v;
-                return float.TryParse(this.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : 0f;
-            }
-            set { this.SetData(value.ToString(CultureInfo.InvariantCulture), false); }
-        }
-
-        public virtual bool AsBool {
-            get {
-                bool v;
-                if (bool.TryParse(this.Value, out v)) {
-                    return v;
-                }
-                return !string.IsNullOrEmpty(this.Value);
-            }
-            set { this.SetData(value ? "true" : "false", false); }
         }
 
         public JSONArray AsArray {

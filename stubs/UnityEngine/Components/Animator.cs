@@ -38,8 +38,7 @@ namespace UnityEngine {
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) {
             this.StartDefault();
-            float length = this.LengthOf(this.m_State);
-            return new AnimatorStateInfo(this.m_State, length, length > 0f ? this.m_Time / length : 1f);
+            return new AnimatorStateInfo(this.LengthOf(this.m_State));
         }
 
         internal override void OnEngineFrame() {

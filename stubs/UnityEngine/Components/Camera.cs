@@ -6,13 +6,13 @@ namespace UnityEngine {
         /// <summary>Half the height of the view in world units.</summary>
         public float orthographicSize = 5f;
 
-        /// <summary>The first enabled camera on an active object tagged MainCamera (or named "Main Camera" / "MainCamera").</summary>
+        /// <summary>The first enabled camera on an active object named "Main Camera" (the stand-in has no tags).</summary>
         public static Camera main {
             get {
                 foreach (GameObject root in EngineLoop.roots) {
                     foreach (Camera cam in root.GetComponentsInChildren<Camera>()) {
                         GameObject go = cam.gameObject;
-                        if (cam.enabled && (go.tag == "MainCamera" || go.name == "Main Camera" || go.name == "MainCamera")) {
+                        if (cam.enabled && go.name == "Main Camera") {
                             return cam;
                         }
                     }
@@ -27,10 +27,6 @@ namespace UnityEngine {
 
         public int pixelHeight {
             get { return Screen.height; }
-        }
-
-        public float aspect {
-            get { return (float)Screen.width / Screen.height; }
         }
 
         /// <summary>Screen pixels from the bottom-left corner; z is the distance in front of the camera.</summary>

@@ -4,25 +4,12 @@ namespace UnityEngine {
     public sealed class ParticleSystem : Component {
         public float duration = 5f;
         public float startLifetime = 5f;
-        public bool playOnAwake = true;
-        /// <summary>Not serialized, so a copy starts as playOnAwake says.</summary>
-        private bool? m_Playing;
 
         public struct MinMaxCurve {
-            public float constantMin;
             public float constantMax;
 
             public MinMaxCurve(float constant) {
-                this.constantMin = constant;
                 this.constantMax = constant;
-            }
-
-            public float constant {
-                get { return this.constantMax; }
-            }
-
-            public static implicit operator MinMaxCurve(float constant) {
-                return new MinMaxCurve(constant);
             }
         }
 
@@ -46,22 +33,8 @@ namespace UnityEngine {
             get { return new MainModule(this); }
         }
 
-        public bool isPlaying {
-            get { return this.m_Playing ?? this.playOnAwake; }
-        }
-
-        public void Play(bool withChildren = true) {
-            this.SetPlaying(true, withChildren);
-        }
-
+        /// <summary>No particles are simulated, so there is nothing to stop.</summary>
         public void Stop(bool withChildren = true) {
-            this.SetPlaying(false, withChildren);
-        }
-
-        private void SetPlaying(bool playing, bool withChildren) {
-            foreach (ParticleSystem ps in withChildren ? this.GetComponentsInChildren<ParticleSystem>(true) : new[] { this }) {
-                ps.m_Playing = playing;
-            }
         }
     }
 }

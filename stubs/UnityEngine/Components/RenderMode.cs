@@ -1,8 +1,6 @@
 // Part of the engine stand-in: stands in for UnityEngine.RenderMode (how a Canvas is placed).
 namespace UnityEngine {
     public enum RenderMode {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2
+        ScreenSpaceCamera = 1
     }
 }

@@ -4,10 +4,5 @@ namespace UnityEngine {
         public bool enabled = true;
         public string sortingLayerName = "Default";
         public int sortingOrder;
-
-        /// <summary>The world box the renderer covers.</summary>
-        public virtual Bounds bounds {
-            get { return new Bounds(this.transform.position, Vector3.zero); }
-        }
     }
 }

@@ -4,8 +4,6 @@ namespace UnityEngine {
         public Sprite sprite;
         public Color color = Color.white;
         public SpriteDrawMode drawMode;
-        public bool flipX;
-        public bool flipY;
         [SerializeField] private Vector2 m_Size;
 
         /// <summary>The drawn size in local units: the size set (in a view or by code), else the sprite's.</summary>
@@ -20,7 +18,7 @@ namespace UnityEngine {
             set { this.m_Size = value; }
         }
 
-        public override Bounds bounds {
+        public Bounds bounds {
             get {
                 Vector2 s = this.size;
                 Vector3 scale = this.transform.lossyScale;

@@ -5,13 +5,6 @@ namespace UnityEngine {
     public class TextAsset : Object {
         [SerializeField] private byte[] m_Bytes;
 
-        public TextAsset() : this(string.Empty) {
-        }
-
-        public TextAsset(string text) {
-            this.m_Bytes = Encoding.UTF8.GetBytes(text);
-        }
-
         internal TextAsset(byte[] bytes) {
             this.m_Bytes = bytes;
         }
@@ -22,10 +15,6 @@ namespace UnityEngine {
                 var reader = new System.IO.StreamReader(new System.IO.MemoryStream(this.m_Bytes), Encoding.UTF8, true);
                 return reader.ReadToEnd();
             }
-        }
-
-        public byte[] bytes {
-            get { return this.m_Bytes; }
         }
 
         public override string ToString() {

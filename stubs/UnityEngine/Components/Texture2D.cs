@@ -2,23 +2,12 @@
 // draws nothing.
 namespace UnityEngine {
     public sealed class Texture2D : Texture {
-        [SerializeField] private TextureFormat m_Format = TextureFormat.RGBA32;
-
         public Texture2D(int width, int height) {
             this.m_Width = width;
             this.m_Height = height;
         }
 
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) {
-            this.m_Format = textureFormat;
-        }
-
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
-            : this(width, height, textureFormat, mipChain) {
-        }
-
-        public TextureFormat format {
-            get { return this.m_Format; }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) : this(width, height) {
         }
 
         /// <summary>Uploads the pixels to the GPU; the stand-in has no GPU, so there is nothing to do.</summary>

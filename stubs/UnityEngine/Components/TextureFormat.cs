@@ -1,9 +1,6 @@
 // Part of the engine stand-in: stands in for UnityEngine.TextureFormat.
 namespace UnityEngine {
     public enum TextureFormat {
-        Alpha8 = 1,
-        RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5
+        RGBA32 = 4
     }
 }

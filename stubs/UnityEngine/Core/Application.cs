@@ -1,26 +1,26 @@
-// Engine stand-in: UnityEngine.Application (paths from settings, platform, Quit, lowMemory).
+// Engine stand-in: UnityEngine.Application (paths from settings, platform, Quit).
 using System;
 using System.IO;
 
 namespace UnityEngine {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum RuntimePlatform { Android = 11 }
 
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+    public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
     public static class Application {
         public delegate void LowMemoryCallback();
 
-        /// <summary>Raised when the host reports memory pressure.</summary>
+        /// <summary>Raised on memory pressure, which the stand-in never has.</summary>
         public static event LowMemoryCallback lowMemory;
 
-        /// <summary>Set by Quit; the player (or test) ends the run when it sees it.</summary>
-        public static bool quitRequested { get; internal set; }
+        /// <summary>Set by Quit; the player ends the run when it sees it.</summary>
+        public static bool quitRequested { get; private set; }
 
         public static RuntimePlatform platform {
             get { return RuntimePlatform.Android; }
         }
 
-        public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static NetworkReachability internetReachability { get; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         /// <summary>The project root (holding Assets/): SOLITAIRE_ROOT, else the folder holding Solitaire.sln above the program.</summary>
         internal static string projectRoot {
@@ -56,20 +56,15 @@ namespace UnityEngine {
             get { return Directory.CreateDirectory(Path.Combine(persistentDataPath, "cache")).FullName; }
         }
 
-        /// <summary>As on a device, prefs are saved on the way out.</summary>
+        /// <summary>Asks the player to end the run; it saves the prefs on the way out, as a device does.</summary>
         public static void Quit() {
             quitRequested = true;
-            PlayerPrefs.Save();
             Debug.Log("Application.Quit()");
         }
 
         /// <summary>The stand-in draws nothing, so there is no frame to capture; the request is logged.</summary>
         public static void CaptureScreenshot(string filename) {
             Debug.Log("Application.CaptureScreenshot(" + filename + "): nothing is drawn, no file written");
-        }
-
-        internal static void RaiseLowMemory() {
-            lowMemory?.Invoke();
         }
     }
 }

@@ -48,7 +48,6 @@ namespace UnityEngine {
             GameObject copy = new GameObject(source.m_Name);
             copy.m_Active = source.m_Active;
             copy.layer = source.layer;
-            copy.tag = source.tag;
             map[source] = copy;
             if (source.m_Transform is RectTransform) copy.AddComponentCore(typeof(RectTransform), false);
             foreach (Component c in source.m_Components) {

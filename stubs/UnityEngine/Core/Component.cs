@@ -14,18 +14,9 @@ namespace UnityEngine {
             get { return this.m_GameObject.m_Transform; }
         }
 
-        public string tag {
-            get { return this.m_GameObject.tag; }
-            set { this.m_GameObject.tag = value; }
-        }
-
-        public bool CompareTag(string tag) {
-            return this.m_GameObject.tag == tag;
-        }
-
         /// <summary>
         /// Called once a frame (after LateUpdate) on every enabled component of an active object whose
-        /// class overrides it: the engine's own components (Animator, ParticleSystem) advance here.
+        /// class overrides it: the engine's own components (Animator) advance here.
         /// </summary>
         internal virtual void OnEngineFrame() {
         }
@@ -34,44 +25,12 @@ namespace UnityEngine {
             return this.m_GameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type) {
-            return this.m_GameObject.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>() {
-            return this.m_GameObject.GetComponents<T>();
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive = false) {
             return this.m_GameObject.GetComponentInChildren<T>(includeInactive);
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
             return this.m_GameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public T GetComponentInParent<T>() {
-            return this.m_GameObject.GetComponentInParent<T>();
-        }
-
-        public void SendMessage(string methodName) {
-            this.m_GameObject.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value) {
-            this.m_GameObject.SendMessage(methodName, value);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options) {
-            this.m_GameObject.SendMessage(methodName, options);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options) {
-            this.m_GameObject.SendMessage(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-            this.m_GameObject.BroadcastMessage(methodName, parameter, options);
         }
     }
 

@@ -8,27 +8,20 @@ namespace UnityEngine {
     }
 
     /// <summary>
-    /// A running routine. Nested IEnumerators run on its own stack; yielding another Coroutine waits
-    /// for it to end. Resumed by EngineLoop after Update (WaitForEndOfFrame after the frame hooks).
+    /// A running routine. Nested IEnumerators run on its own stack. Resumed by EngineLoop after Update.
     /// </summary>
     public sealed class Coroutine : YieldInstruction {
         internal MonoBehaviour m_Owner;
-        internal IEnumerator m_Root;
-        internal string m_Method;
         internal bool m_Done;
         readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
-        object m_Wait;
         double m_Until;
-        bool m_EndOfFrame;
         int m_Frame;
-        Coroutine m_WaitFor;
-        List<Coroutine> m_Waiters;
 
         Coroutine() {
         }
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine) {
-            Coroutine c = new Coroutine { m_Owner = owner, m_Root = routine };
+            Coroutine c = new Coroutine { m_Owner = owner };
             c.m_Stack.Push(routine);
             owner.m_Coroutines.Add(c);
             EngineLoop.coroutines.Add(c);
@@ -36,11 +29,9 @@ namespace UnityEngine {
             return c;
         }
 
-        /// <summary>Runs the routine up to its next yield and records what it waits for.</summary>
+        /// <summary>Runs the routine up to its next yield and records until when it waits.</summary>
         void Advance() {
-            this.m_Wait = null;
-            this.m_WaitFor = null;
-            this.m_EndOfFrame = false;
+            this.m_Until = 0;
             while (!this.m_Done) {
                 IEnumerator top = this.m_Stack.Peek();
                 bool more;
@@ -62,63 +53,29 @@ namespace UnityEngine {
                 }
                 object y = top.Current;
                 this.m_Frame = EngineLoop.inFrame ? Time.s_Frames : Time.s_Frames - 1;
-                switch (y) {
-                    case CustomYieldInstruction custom:
-                        this.m_Wait = custom;
-                        return;
-                    case IEnumerator nested:
-                        this.m_Stack.Push(nested);
-                        continue;
-                    case Coroutine other:
-                        if (other.m_Done) continue;
-                        this.m_WaitFor = other;
-                        (other.m_Waiters ??= new List<Coroutine>()).Add(this);
-                        return;
-                    case WaitForSeconds seconds:
-                        this.m_Wait = seconds;
-                        this.m_Until = Time.s_Time + seconds.m_Seconds;
-                        return;
-                    case WaitForEndOfFrame _:
-                        this.m_EndOfFrame = true;
-                        return;
-                    default:
-                        return;
+                if (y is IEnumerator nested) {
+                    this.m_Stack.Push(nested);
+                    continue;
                 }
+                if (y is WaitForSeconds seconds) {
+                    this.m_Until = Time.s_Time + seconds.m_Seconds;
+                }
+                return;
             }
         }
 
-        /// <summary>Ends the routine (finished, stopped, failed or owner gone); routines waiting on it go on.</summary>
+        /// <summary>Ends the routine (finished, stopped, failed or owner gone).</summary>
         internal void Stop() {
             if (this.m_Done) return;
             this.m_Done = true;
             this.m_Owner.m_Coroutines.Remove(this);
-            if (this.m_Waiters == null) return;
-            foreach (Coroutine w in this.m_Waiters) {
-                if (!w.m_Done && w.m_WaitFor == this) w.Advance();
-            }
         }
 
-        /// <summary>Resumes every routine whose wait is over: the after-Update pass, or the end-of-frame pass.</summary>
-        internal static void ResumeAll(bool endOfFrame) {
+        /// <summary>Resumes every routine whose wait is over.</summary>
+        internal static void ResumeAll() {
             foreach (Coroutine c in EngineLoop.coroutines.ToArray()) {
-                if (c.m_Done || c.m_WaitFor != null) continue;
-                if (endOfFrame || c.m_EndOfFrame) {
-                    if (endOfFrame && c.m_EndOfFrame) c.Advance();
-                    continue;
-                }
-                if (c.m_Frame >= Time.s_Frames) continue;
-                if (c.m_Wait is WaitForSeconds && Time.s_Time + 1e-6 < c.m_Until) continue;
-                if (c.m_Wait is CustomYieldInstruction custom) {
-                    bool keep;
-                    try {
-                        keep = custom.keepWaiting;
-                    } catch (Exception e) {
-                        Debug.LogException(e);
-                        c.Stop();
-                        continue;
-                    }
-                    if (keep) continue;
-                }
+                if (c.m_Done || c.m_Frame >= Time.s_Frames) continue;
+                if (Time.s_Time + 1e-6 < c.m_Until) continue;
                 c.Advance();
             }
         }
@@ -129,61 +86,6 @@ namespace UnityEngine {
 
         public WaitForSeconds(float seconds) {
             this.m_Seconds = seconds;
-        }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction {
-    }
-
-    /// <summary>Waits while keepWaiting is true (checked once a frame, after Update).</summary>
-    public abstract class CustomYieldInstruction : IEnumerator {
-        public abstract bool keepWaiting { get; }
-
-        public object Current {
-            get { return null; }
-        }
-
-        public bool MoveNext() {
-            return this.keepWaiting;
-        }
-
-        public virtual void Reset() {
-        }
-    }
-
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction {
-        readonly double m_End;
-
-        public WaitForSecondsRealtime(float time) {
-            this.m_End = Time.s_Realtime + time;
-        }
-
-        public override bool keepWaiting {
-            get { return Time.s_Realtime + 1e-6 < this.m_End; }
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction {
-        readonly Func<bool> m_Predicate;
-
-        public WaitUntil(Func<bool> predicate) {
-            this.m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting {
-            get { return !this.m_Predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction {
-        readonly Func<bool> m_Predicate;
-
-        public WaitWhile(Func<bool> predicate) {
-            this.m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting {
-            get { return this.m_Predicate(); }
         }
     }
 }

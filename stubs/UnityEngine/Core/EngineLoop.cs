@@ -1,4 +1,4 @@
-// Engine stand-in: Unity's player loop, run a frame at a time by the driver, the host and tests.
+// Engine stand-in: Unity's player loop, run a frame at a time by the player and the driver.
 // Also the lifecycle bookkeeping (Awake/OnEnable/OnDisable/Start, end-of-frame Destroy).
 using System;
 using System.Collections;
@@ -16,13 +16,6 @@ namespace UnityEngine {
         static List<Action> s_Posted = new List<Action>();
         static int s_DeferDepth;
         static List<MonoBehaviour> s_Deferred = new List<MonoBehaviour>();
-
-        /// <summary>Static caches to clear on Reset (e.g. the Resources cache).</summary>
-        public static event Action onReset;
-
-        public static int frameCount {
-            get { return Time.s_Frames; }
-        }
 
         /// <summary>Live scene roots (not assets) in creation order.</summary>
         internal static IEnumerable<GameObject> roots {
@@ -47,7 +40,7 @@ namespace UnityEngine {
         }
 
         /// <summary>One frame: posted actions, Start, Update, coroutines, LateUpdate, frame hooks,
-        /// end-of-frame coroutines, destroys, then time moves on by 1/60 s.</summary>
+        /// destroys, then time moves on by 1/60 s.</summary>
         public static void Step() {
             inFrame = true;
             Input.BeginFrame();
@@ -64,7 +57,7 @@ namespace UnityEngine {
             foreach (Component c in components.ToArray()) {
                 if (c.m_Msg.update != null && c is MonoBehaviour mb && mb.m_EnabledState && mb.m_Started && !mb.m_Destroyed) Messages.Call(mb, c.m_Msg.update);
             }
-            Coroutine.ResumeAll(false);
+            Coroutine.ResumeAll();
             foreach (Component c in components.ToArray()) {
                 if (c.m_Msg.lateUpdate != null && c is MonoBehaviour mb && mb.m_EnabledState && mb.m_Started && !mb.m_Destroyed) Messages.Call(mb, c.m_Msg.lateUpdate);
             }
@@ -76,7 +69,6 @@ namespace UnityEngine {
                     Debug.LogException(e);
                 }
             }
-            Coroutine.ResumeAll(true);
             ProcessDestroys();
             Input.EndFrame();
             inFrame = false;
@@ -93,29 +85,6 @@ namespace UnityEngine {
                     if (Messages.Call(mb, mb.m_Msg.start) is IEnumerator routine) mb.StartCoroutine(routine);
                 }
             }
-        }
-
-        /// <summary>Destroys every object (OnDisable/OnDestroy are sent), drops posted actions, waits,
-        /// input and prefs cache, puts time back to 0, reseeds Random and clears the registered caches.</summary>
-        public static void Reset() {
-            s_DeferDepth = 0;
-            s_Deferred.Clear();
-            foreach (GameObject go in objects.ToArray()) {
-                if (go.m_Transform.m_Parent is null) DestroyNow(go);
-            }
-            objects.Clear();
-            components.Clear();
-            coroutines.Clear();
-            s_StartQueue.Clear();
-            s_Destroys.Clear();
-            s_Posted.Clear();
-            inFrame = false;
-            Time.Reset();
-            Input.Reset();
-            Random.InitState(0);
-            PlayerPrefs.Forget();
-            Application.quitRequested = false;
-            onReset?.Invoke();
         }
 
         /// <summary>

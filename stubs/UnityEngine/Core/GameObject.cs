@@ -13,7 +13,6 @@ namespace UnityEngine {
         bool m_AssetFlag;
 
         public int layer;
-        public string tag = "Untagged";
 
         public GameObject() : this("New Game Object") {
         }
@@ -63,10 +62,6 @@ namespace UnityEngine {
             EngineLoop.SyncTree(this);
         }
 
-        public bool CompareTag(string tag) {
-            return this.tag == tag;
-        }
-
         public T AddComponent<T>() where T : Component {
             return (T)this.AddComponent(typeof(T));
         }
@@ -80,9 +75,7 @@ namespace UnityEngine {
             if (type == typeof(RectTransform)) return this.UseRectTransform();
             if (withRequired) {
                 foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true)) {
-                    foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 }) {
-                        if (r != null && this.GetComponent(r) == null) this.AddComponentCore(r, true);
-                    }
+                    if (this.GetComponent(req.m_Type) == null) this.AddComponentCore(req.m_Type, true);
                 }
             }
             Component c = (Component)Activator.CreateInstance(type, true);
@@ -157,16 +150,6 @@ namespace UnityEngine {
             foreach (Transform child in this.m_Transform.m_Children) child.m_GameObject.CollectInChildren(list, includeInactive);
         }
 
-        /// <summary>This object or the nearest parent (active ones) holding a T.</summary>
-        public T GetComponentInParent<T>() {
-            for (Transform t = this.m_Transform; t is not null; t = t.m_Parent) {
-                if (!t.m_GameObject.activeInHierarchy) continue;
-                T c = t.m_GameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
-
         /// <summary>An active scene object by name, or by a "a/b" path of names ("/a/b" starts at a root).</summary>
         public static GameObject Find(string name) {
             bool rootOnly = name.StartsWith("/");
@@ -187,24 +170,12 @@ namespace UnityEngine {
             return null;
         }
 
-        public void SendMessage(string methodName) {
-            Messages.Send(this, methodName, null, SendMessageOptions.RequireReceiver, false);
-        }
-
         public void SendMessage(string methodName, object value) {
-            Messages.Send(this, methodName, value, SendMessageOptions.RequireReceiver, false);
+            Messages.Send(this, methodName, value, SendMessageOptions.RequireReceiver);
         }
 
         public void SendMessage(string methodName, SendMessageOptions options) {
-            Messages.Send(this, methodName, null, options, false);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options) {
-            Messages.Send(this, methodName, value, options, false);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-            Messages.Send(this, methodName, parameter, options, true);
+            Messages.Send(this, methodName, null, options);
         }
     }
 }

@@ -68,21 +68,15 @@ namespace UnityEngine {
             return null;
         }
 
-        /// <summary>SendMessage / BroadcastMessage: every MonoBehaviour on the object (and below it) with a receiver.</summary>
-        internal static void Send(GameObject go, string name, object value, SendMessageOptions options, bool broadcast) {
-            List<GameObject> targets = new List<GameObject> { go };
-            for (int i = 0; broadcast && i < targets.Count; i++) {
-                foreach (Transform child in targets[i].m_Transform.m_Children) targets.Add(child.m_GameObject);
-            }
+        /// <summary>SendMessage: every MonoBehaviour on the object with a receiver.</summary>
+        internal static void Send(GameObject go, string name, object value, SendMessageOptions options) {
             bool received = false;
-            foreach (GameObject g in targets) {
-                foreach (Component c in g.m_Components.ToArray()) {
-                    if (!(c is MonoBehaviour) || c.m_Destroyed) continue;
-                    MethodInfo m = FindReceiver(c.GetType(), name, value);
-                    if (m == null) continue;
-                    received = true;
-                    Call(c, m, m.GetParameters().Length == 1 ? new[] { value } : null);
-                }
+            foreach (Component c in go.m_Components.ToArray()) {
+                if (!(c is MonoBehaviour) || c.m_Destroyed) continue;
+                MethodInfo m = FindReceiver(c.GetType(), name, value);
+                if (m == null) continue;
+                received = true;
+                Call(c, m, m.GetParameters().Length == 1 ? new[] { value } : null);
             }
             if (!received && options == SendMessageOptions.RequireReceiver) {
                 Debug.LogError("SendMessage " + name + " has no receiver!");

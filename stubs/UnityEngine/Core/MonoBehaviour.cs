@@ -18,35 +18,8 @@ namespace UnityEngine {
             return Coroutine.Start(this, routine);
         }
 
-        public Coroutine StartCoroutine(string methodName) {
-            return this.StartCoroutine(methodName, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value) {
-            System.Reflection.MethodInfo m = Messages.FindReceiver(this.GetType(), methodName, value);
-            if (m == null) {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-            Coroutine c = this.StartCoroutine((IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null));
-            if (c != null) c.m_Method = methodName;
-            return c;
-        }
-
-        public void StopCoroutine(IEnumerator routine) {
-            foreach (Coroutine c in this.m_Coroutines.ToArray()) {
-                if (c.m_Root == routine) c.Stop();
-            }
-        }
-
         public void StopCoroutine(Coroutine routine) {
             if (routine != null && routine.m_Owner == this) routine.Stop();
-        }
-
-        public void StopCoroutine(string methodName) {
-            foreach (Coroutine c in this.m_Coroutines.ToArray()) {
-                if (c.m_Method == methodName) c.Stop();
-            }
         }
 
         public void StopAllCoroutines() {

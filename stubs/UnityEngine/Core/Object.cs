@@ -22,10 +22,6 @@ namespace UnityEngine {
             }
         }
 
-        public int GetInstanceID() {
-            return this.m_InstanceID;
-        }
-
         public override string ToString() {
             return this.name + " (" + this.GetType().FullName + ")";
         }
@@ -65,46 +61,20 @@ namespace UnityEngine {
             return o;
         }
 
-        public static Object Instantiate(Object original) {
-            return Cloner.Clone(original, null, false, default, default);
-        }
-
         public static Object Instantiate(Object original, Transform parent) {
             return Cloner.Clone(original, parent, false, default, default);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) {
-            if (!instantiateInWorldSpace || original is not (GameObject or Component)) return Cloner.Clone(original, parent, false, default, default);
-            Transform t = original is GameObject g ? g.transform : ((Component)original).transform;
-            return Cloner.Clone(original, parent, true, t.position, t.rotation);
         }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
             return Cloner.Clone(original, null, true, position, rotation);
         }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) {
-            return Cloner.Clone(original, parent, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original) where T : Object {
-            return (T)Instantiate((Object)original);
-        }
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object {
             return (T)Instantiate((Object)original, parent);
         }
 
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object {
-            return (T)Instantiate((Object)original, parent, instantiateInWorldSpace);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object {
             return (T)Instantiate((Object)original, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object {
-            return (T)Instantiate((Object)original, position, rotation, parent);
         }
 
         /// <summary>Takes effect at the end of the current frame.</summary>
@@ -115,10 +85,6 @@ namespace UnityEngine {
         /// <summary>Takes effect at the end of the first frame at least t seconds of game time later.</summary>
         public static void Destroy(Object obj, float t) {
             if (Alive(obj)) EngineLoop.ScheduleDestroy(obj, t);
-        }
-
-        public static void DestroyImmediate(Object obj) {
-            if (Alive(obj)) EngineLoop.DestroyNow(obj);
         }
 
         /// <summary>Marks the root of the object's hierarchy to survive SceneManager.LoadScene.</summary>

@@ -7,7 +7,6 @@ namespace UnityEngine {
     public static class PlayerPrefs {
         sealed class Store {
             public SortedDictionary<string, int> ints { get; set; } = new SortedDictionary<string, int>();
-            public SortedDictionary<string, float> floats { get; set; } = new SortedDictionary<string, float>();
             public SortedDictionary<string, string> strings { get; set; } = new SortedDictionary<string, string>();
         }
 
@@ -26,15 +25,9 @@ namespace UnityEngine {
             }
         }
 
-        /// <summary>Drops the loaded values (EngineLoop.Reset); the next read loads the file again.</summary>
-        internal static void Forget() {
-            s_Store = null;
-        }
-
         /// <summary>A key holds one kind of value: setting it as one kind removes the others.</summary>
         static void Remove(string key) {
             S.ints.Remove(key);
-            S.floats.Remove(key);
             S.strings.Remove(key);
         }
 
@@ -47,15 +40,6 @@ namespace UnityEngine {
             return S.ints.TryGetValue(key, out int v) ? v : defaultValue;
         }
 
-        public static void SetFloat(string key, float value) {
-            Remove(key);
-            S.floats[key] = value;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f) {
-            return S.floats.TryGetValue(key, out float v) ? v : defaultValue;
-        }
-
         public static void SetString(string key, string value) {
             Remove(key);
             S.strings[key] = value;
@@ -66,11 +50,7 @@ namespace UnityEngine {
         }
 
         public static bool HasKey(string key) {
-            return S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key) {
-            Remove(key);
+            return S.ints.ContainsKey(key) || S.strings.ContainsKey(key);
         }
 
         public static void DeleteAll() {

@@ -15,23 +15,9 @@ namespace UnityEngine {
         public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) {
         }
 
-        public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) {
-            return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-        }
-
-        public float x { get { return this.m_X; } set { this.m_X = value; } }
-        public float y { get { return this.m_Y; } set { this.m_Y = value; } }
         public float width { get { return this.m_Width; } set { this.m_Width = value; } }
         public float height { get { return this.m_Height; } set { this.m_Height = value; } }
-        public Vector2 position { get { return new Vector2(this.m_X, this.m_Y); } set { this.m_X = value.x; this.m_Y = value.y; } }
         public Vector2 size { get { return new Vector2(this.m_Width, this.m_Height); } set { this.m_Width = value.x; this.m_Height = value.y; } }
-
-        public Vector2 center {
-            get { return new Vector2(this.m_X + this.m_Width / 2f, this.m_Y + this.m_Height / 2f); }
-            set { this.m_X = value.x - this.m_Width / 2f; this.m_Y = value.y - this.m_Height / 2f; }
-        }
 
         /// <summary>Setting a side keeps the opposite side where it is.</summary>
         public float xMin { get { return Math.Min(this.m_X, this.m_X + this.m_Width); } set { float xmax = this.xMax; this.m_X = value; this.m_Width = xmax - value; } }
@@ -39,23 +25,10 @@ namespace UnityEngine {
         public float xMax { get { return Math.Max(this.m_X, this.m_X + this.m_Width); } set { this.m_Width = value - this.m_X; } }
         public float yMax { get { return Math.Max(this.m_Y, this.m_Y + this.m_Height); } set { this.m_Height = value - this.m_Y; } }
         public Vector2 min { get { return new Vector2(this.xMin, this.yMin); } set { this.xMin = value.x; this.yMin = value.y; } }
-        public Vector2 max { get { return new Vector2(this.xMax, this.yMax); } set { this.xMax = value.x; this.yMax = value.y; } }
-
-        /// <summary>Min edges inclusive, max edges exclusive, as Unity.</summary>
-        public bool Contains(Vector2 point) {
-            return point.x >= this.xMin && point.x < this.xMax && point.y >= this.yMin && point.y < this.yMax;
-        }
-
-        public bool Contains(Vector3 point) {
-            return this.Contains((Vector2)point);
-        }
 
         public bool Overlaps(Rect other) {
             return other.xMax > this.xMin && other.xMin < this.xMax && other.yMax > this.yMin && other.yMin < this.yMax;
         }
-
-        public static bool operator ==(Rect a, Rect b) { return a.Equals(b); }
-        public static bool operator !=(Rect a, Rect b) { return !a.Equals(b); }
 
         public bool Equals(Rect other) { return this.m_X.Equals(other.m_X) && this.m_Y.Equals(other.m_Y) && this.m_Width.Equals(other.m_Width) && this.m_Height.Equals(other.m_Height); }
         public override bool Equals(object other) { return other is Rect r && this.Equals(r); }

@@ -6,24 +6,9 @@ namespace UnityEngine {
         [SerializeField] internal Vector2 m_SizeDelta = new Vector2(100f, 100f);
         [SerializeField] internal Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
 
-        public Vector2 anchorMin {
-            get { return this.m_AnchorMin; }
-            set { this.m_AnchorMin = value; this.hasChanged = true; }
-        }
-
-        public Vector2 anchorMax {
-            get { return this.m_AnchorMax; }
-            set { this.m_AnchorMax = value; this.hasChanged = true; }
-        }
-
         public Vector2 sizeDelta {
             get { return this.m_SizeDelta; }
             set { this.m_SizeDelta = value; this.hasChanged = true; }
-        }
-
-        public Vector2 pivot {
-            get { return this.m_Pivot; }
-            set { this.m_Pivot = value; this.hasChanged = true; }
         }
 
         Rect ParentRect {

@@ -15,38 +15,14 @@ namespace UnityEngine {
             get { return kStep * s_TimeScale; }
         }
 
-        public static float unscaledDeltaTime {
-            get { return kStep; }
-        }
-
-        /// <summary>Game time (scaled) at the start of this frame.</summary>
-        public static float time {
-            get { return (float)s_Time; }
-        }
-
-        public static float unscaledTime {
-            get { return (float)s_Realtime; }
-        }
-
         public static float realtimeSinceStartup {
             get { return (float)s_Realtime; }
-        }
-
-        public static int frameCount {
-            get { return s_Frames; }
         }
 
         internal static void Advance() {
             s_Time += kStep * s_TimeScale;
             s_Realtime += kStep;
             s_Frames++;
-        }
-
-        internal static void Reset() {
-            s_Time = 0;
-            s_Realtime = 0;
-            s_Frames = 0;
-            s_TimeScale = 1f;
         }
     }
 }

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-    public enum Space { World = 0, Self = 1 }
-
     public class Transform : Component, IEnumerable {
         [SerializeField] internal Vector3 m_LocalPosition;
         [SerializeField] internal Quaternion m_LocalRotation = Quaternion.identity;
@@ -78,11 +76,6 @@ namespace UnityEngine {
             set { this.localRotation = this.m_Parent is null ? value : Quaternion.Inverse(this.m_Parent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles {
-            get { return this.rotation.eulerAngles; }
-            set { this.rotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 localEulerAngles {
             get { return this.m_LocalRotation.eulerAngles; }
             set { this.localRotation = Quaternion.Euler(value); }
@@ -91,10 +84,6 @@ namespace UnityEngine {
         public Vector3 lossyScale {
             get { return this.m_Parent is null ? this.m_LocalScale : Vector3.Scale(this.m_Parent.lossyScale, this.m_LocalScale); }
         }
-
-        public Vector3 right { get { return this.rotation * Vector3.right; } }
-        public Vector3 up { get { return this.rotation * Vector3.up; } }
-        public Vector3 forward { get { return this.rotation * Vector3.forward; } }
 
         /// <summary>A point in this transform's space to world space (scale, rotation, position, then the parents').</summary>
         public Vector3 TransformPoint(Vector3 point) {
@@ -105,32 +94,6 @@ namespace UnityEngine {
         public Vector3 InverseTransformPoint(Vector3 point) {
             if (this.m_Parent is not null) point = this.m_Parent.InverseTransformPoint(point);
             return Divide(Quaternion.Inverse(this.m_LocalRotation) * (point - this.m_LocalPosition), this.m_LocalScale);
-        }
-
-        public Vector3 TransformDirection(Vector3 direction) {
-            return this.rotation * direction;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction) {
-            return Quaternion.Inverse(this.rotation) * direction;
-        }
-
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self) {
-            this.position += relativeTo == Space.Self ? this.rotation * translation : translation;
-        }
-
-        public void Translate(float x, float y, float z) {
-            this.Translate(new Vector3(x, y, z));
-        }
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) this.localRotation = this.m_LocalRotation * q;
-            else this.rotation = q * this.rotation;
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle) {
-            this.Rotate(new Vector3(xAngle, yAngle, zAngle));
         }
 
         /// <summary>A child by name, or by a "a/b" path; inactive children are found too.</summary>
@@ -150,32 +113,6 @@ namespace UnityEngine {
 
         public Transform GetChild(int index) {
             return this.m_Children[index];
-        }
-
-        public int GetSiblingIndex() {
-            return this.m_Parent is null ? 0 : this.m_Parent.m_Children.IndexOf(this);
-        }
-
-        public void SetSiblingIndex(int index) {
-            if (this.m_Parent is null) return;
-            List<Transform> siblings = this.m_Parent.m_Children;
-            siblings.Remove(this);
-            siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
-        }
-
-        public void SetAsLastSibling() {
-            this.SetSiblingIndex(int.MaxValue);
-        }
-
-        public void SetAsFirstSibling() {
-            this.SetSiblingIndex(0);
-        }
-
-        public bool IsChildOf(Transform parent) {
-            for (Transform t = this; t is not null; t = t.m_Parent) {
-                if (ReferenceEquals(t, parent)) return true;
-            }
-            return false;
         }
 
         /// <summary>The children at the time of the call, so a loop may move or destroy them.</summary>

@@ -7,12 +7,5 @@ namespace UnityEngine.EventSystems {
         }
 
         public EventSystem eventSystem { get; private set; }
-
-        /// <summary>Whether a handler marked the event as used.</summary>
-        public bool used { get; private set; }
-
-        public void Use() {
-            this.used = true;
-        }
     }
 }

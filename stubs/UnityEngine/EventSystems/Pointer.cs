@@ -14,27 +14,20 @@ namespace UnityEngine.EventSystems {
         }
 
         void Place(Vector3 world) {
-            Vector2 screen = EventSystem.WorldToScreen(world);
-            this.data.delta = screen - this.data.position;
-            this.data.position = screen;
+            this.data.position = EventSystem.WorldToScreen(world);
             this.data.worldPosition = new Vector3(world.x, world.y, 0f);
             RaycastResult hit = new RaycastResult();
             hit.gameObject = this.uiTarget != null ? this.uiTarget : EventSystem.HitTest(new Vector2(world.x, world.y));
-            hit.worldPosition = this.data.worldPosition;
-            hit.screenPosition = screen;
             this.data.pointerCurrentRaycast = hit;
         }
 
         /// <summary>Pointer down: the press goes to the handler on the hit object or its parents.</summary>
         internal void Press(Vector3 world) {
             this.Place(world);
-            this.data.delta = Vector2.zero;
             this.data.pressPosition = this.data.position;
-            this.data.pointerPressRaycast = this.data.pointerCurrentRaycast;
             this.data.eligibleForClick = true;
             this.data.dragging = false;
             GameObject over = this.data.pointerCurrentRaycast.gameObject;
-            this.data.rawPointerPress = over;
             GameObject press = ExecuteEvents.ExecuteHierarchy(over, this.data, ExecuteEvents.pointerDownHandler);
             this.data.pointerPress = press != null ? press : ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
             this.data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(over);
@@ -58,7 +51,6 @@ namespace UnityEngine.EventSystems {
                     ExecuteEvents.Execute(this.data.pointerPress, this.data, ExecuteEvents.pointerUpHandler);
                     this.data.eligibleForClick = false;
                     this.data.pointerPress = null;
-                    this.data.rawPointerPress = null;
                 }
             }
             ExecuteEvents.Execute(this.data.pointerDrag, this.data, ExecuteEvents.dragHandler);
@@ -77,13 +69,11 @@ namespace UnityEngine.EventSystems {
             ExecuteEvents.Execute(this.data.pointerPress, this.data, ExecuteEvents.pointerUpHandler);
             if (!this.data.dragging && this.data.eligibleForClick && this.data.pointerPress != null
                 && this.data.pointerPress == ExecuteEvents.GetEventHandler<IPointerClickHandler>(over)) {
-                this.data.clickCount = 1;
                 ExecuteEvents.Execute(this.data.pointerPress, this.data, ExecuteEvents.pointerClickHandler);
             }
             this.data.dragging = false;
             this.data.eligibleForClick = false;
             this.data.pointerPress = null;
-            this.data.rawPointerPress = null;
             this.data.pointerDrag = null;
         }
     }

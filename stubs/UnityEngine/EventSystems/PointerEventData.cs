@@ -5,33 +5,22 @@ namespace UnityEngine.EventSystems {
     /// <see cref="worldPosition"/> (a stand-in extra) is the same point in world space.
     /// </summary>
     public class PointerEventData : BaseEventData {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left = 0 }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) {
         }
 
-        public int pointerId { get; set; }
         public InputButton button { get; set; }
         public Vector2 position { get; set; }
         public Vector2 pressPosition { get; set; }
-        /// <summary>Screen movement since the previous event of this pointer.</summary>
-        public Vector2 delta { get; set; }
         /// <summary>The pointer's position in world space (z = 0).</summary>
         public Vector3 worldPosition { get; set; }
         public bool dragging { get; set; }
         public bool eligibleForClick { get; set; }
-        public int clickCount { get; set; }
         /// <summary>The object that received the pointer down (or would take the click).</summary>
         public GameObject pointerPress { get; set; }
-        /// <summary>The object under the pointer when it went down.</summary>
-        public GameObject rawPointerPress { get; set; }
         /// <summary>The object that receives the drag events.</summary>
         public GameObject pointerDrag { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
-
-        public bool IsPointerMoving() {
-            return this.delta.sqrMagnitude > 0f;
-        }
     }
 }

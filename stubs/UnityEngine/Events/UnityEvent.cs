@@ -8,10 +8,6 @@ namespace UnityEngine.Events {
             this.AddCall(call);
         }
 
-        public void RemoveListener(UnityAction call) {
-            this.RemoveCall(call);
-        }
-
         public void Invoke() {
             this.Invoke(new object[0], d => ((UnityAction)d)());
         }
@@ -19,14 +15,6 @@ namespace UnityEngine.Events {
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase {
-        public void AddListener(UnityAction<T0> call) {
-            this.AddCall(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call) {
-            this.RemoveCall(call);
-        }
-
         public void Invoke(T0 arg0) {
             this.Invoke(new object[] { arg0 }, d => ((UnityAction<T0>)d)(arg0));
         }

@@ -25,18 +25,6 @@ namespace UnityEngine.Events {
             this.calls.Add(call);
         }
 
-        protected void RemoveCall(Delegate call) {
-            this.calls.Remove(call);
-        }
-
-        public void RemoveAllListeners() {
-            this.calls.Clear();
-        }
-
-        public int GetPersistentEventCount() {
-            return this.m_PersistentCalls.Count;
-        }
-
         /// <summary>Calls the persistent listeners with the event's arguments, then hands each runtime listener to run.</summary>
         protected void Invoke(object[] args, Action<Delegate> run) {
             foreach (PersistentCall call in this.m_PersistentCalls.ToArray()) {

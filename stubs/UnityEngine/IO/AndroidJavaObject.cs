@@ -53,19 +53,11 @@ namespace UnityEngine {
         }
 
         public FieldType Get<FieldType>(string fieldName) {
-            return ConvertResult<FieldType>(this.Field(false, fieldName, false, null), fieldName);
-        }
-
-        public void Set<FieldType>(string fieldName, FieldType val) {
-            this.Field(false, fieldName, true, val);
+            return ConvertResult<FieldType>(this.Field(false, fieldName), fieldName);
         }
 
         public FieldType GetStatic<FieldType>(string fieldName) {
-            return ConvertResult<FieldType>(this.Field(true, fieldName, false, null), fieldName);
-        }
-
-        public void SetStatic<FieldType>(string fieldName, FieldType val) {
-            this.Field(true, fieldName, true, val);
+            return ConvertResult<FieldType>(this.Field(true, fieldName), fieldName);
         }
 
         /// <summary>The raw pointer of the wrapped object, IntPtr.Zero when there is none.</summary>
@@ -121,27 +113,17 @@ namespace UnityEngine {
             return Run(() => method.Invoke(isStatic ? null : this.mObject, a));
         }
 
-        private object Field(bool isStatic, string fieldName, bool set, object value) {
+        private object Field(bool isStatic, string fieldName) {
             BindingFlags flags = BindingFlags.Public | (isStatic ? BindingFlags.Static : BindingFlags.Instance);
             object target = isStatic ? null : this.mObject;
             if (isStatic || target != null) {
-                value = value is AndroidJavaObject j ? j.mObject : value;
                 FieldInfo field = this.mClass.GetField(fieldName, flags);
                 if (field != null) {
-                    if (set) {
-                        field.SetValue(target, value);
-                    }
-                    return set ? null : field.GetValue(target);
+                    return field.GetValue(target);
                 }
                 PropertyInfo prop = this.mClass.GetProperty(fieldName, flags);
-                if (prop != null && (set ? prop.CanWrite : prop.CanRead)) {
-                    return Run(() => {
-                        if (set) {
-                            prop.SetValue(target, value);
-                            return null;
-                        }
-                        return prop.GetValue(target);
-                    });
+                if (prop != null && prop.CanRead) {
+                    return Run(() => prop.GetValue(target));
                 }
             }
             throw this.NoSuch("field", fieldName);

@@ -4,34 +4,21 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
-using System.Linq;
 
 namespace UnityEngine {
     public class AssetBundle : Object {
-        /// <summary>Loaded bundles by full path: a file is loaded once until unloaded.</summary>
-        private static readonly Dictionary<string, AssetBundle> sLoaded = new Dictionary<string, AssetBundle>();
-
-        private string mPath;
         private Dictionary<string, byte[]> mEntries = new Dictionary<string, byte[]>();
         private Dictionary<string, Object> mAssets = new Dictionary<string, Object>();
-
-        static AssetBundle() {
-            EngineLoop.onReset += () => sLoaded.Clear();
-        }
 
         private AssetBundle() {
         }
 
-        /// <summary>The bundle in the file; the same bundle again while it is loaded; null if the file is missing or unreadable.</summary>
+        /// <summary>The bundle in the file; null if the file is missing or unreadable.</summary>
         public static AssetBundle LoadFromFile(string path) {
-            string full = Path.GetFullPath(path);
             AssetBundle bundle;
-            if (sLoaded.TryGetValue(full, out bundle)) {
-                return bundle;
-            }
             try {
-                bundle = new AssetBundle { mPath = full, name = Path.GetFileName(full) };
-                using (ZipArchive zip = ZipFile.OpenRead(full)) {
+                bundle = new AssetBundle { name = Path.GetFileName(path) };
+                using (ZipArchive zip = ZipFile.OpenRead(path)) {
                     foreach (ZipArchiveEntry entry in zip.Entries) {
                         if (entry.FullName.EndsWith("/")) {
                             continue;
@@ -48,25 +35,11 @@ namespace UnityEngine {
                 Debug.LogError("Unable to open archive file: " + path);
                 return null;
             }
-            sLoaded[full] = bundle;
             return bundle;
-        }
-
-        /// <summary>Asset names, lower case, as Unity lists them.</summary>
-        public string[] GetAllAssetNames() {
-            return this.mEntries.Keys.Select(e => e.ToLowerInvariant()).ToArray();
-        }
-
-        public bool Contains(string name) {
-            return this.Entry(name) != null;
         }
 
         public T LoadAsset<T>(string name) where T : Object {
             return this.LoadAsset(name, typeof(T)) as T;
-        }
-
-        public Object LoadAsset(string name) {
-            return this.LoadAsset(name, typeof(Object));
         }
 
         /// <summary>
@@ -106,17 +79,6 @@ namespace UnityEngine {
             asset.name = Path.GetFileNameWithoutExtension(entry);
             this.mAssets[key] = asset;
             return asset;
-        }
-
-        /// <summary>Forgets the bundle, so LoadFromFile reads the file again; true also destroys the loaded assets.</summary>
-        public void Unload(bool unloadAllLoadedObjects) {
-            sLoaded.Remove(this.mPath);
-            if (unloadAllLoadedObjects) {
-                foreach (Object asset in this.mAssets.Values) {
-                    Destroy(asset);
-                }
-            }
-            this.mAssets.Clear();
         }
 
         private string Entry(string name) {

@@ -3,10 +3,9 @@
 using System;
 using System.IO;
 using System.Net.Http;
-using System.Text;
 
 namespace UnityEngine {
-    public class WWW : CustomYieldInstruction, IDisposable {
+    public class WWW : IDisposable {
         private static readonly HttpClient sClient = new HttpClient();
 
         private string mUrl;
@@ -36,14 +35,6 @@ namespace UnityEngine {
             }
         }
 
-        public string url {
-            get { return this.mUrl; }
-        }
-
-        public override bool keepWaiting {
-            get { return false; }
-        }
-
         public bool isDone {
             get { return true; }
         }
@@ -59,11 +50,6 @@ namespace UnityEngine {
 
         public byte[] bytes {
             get { return this.mBytes; }
-        }
-
-        /// <summary>The body as UTF-8 text (a byte-order mark dropped).</summary>
-        public string text {
-            get { return new StreamReader(new MemoryStream(this.mBytes), Encoding.UTF8, true).ReadToEnd(); }
         }
 
         /// <summary>A new texture from the body each time, named after the file.</summary>

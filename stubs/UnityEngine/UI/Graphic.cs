@@ -3,7 +3,6 @@ namespace UnityEngine.UI {
     [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : MonoBehaviour {
         public Color color = Color.white;
-        public bool raycastTarget = true;
 
         public RectTransform rectTransform {
             get { return this.transform as RectTransform; }

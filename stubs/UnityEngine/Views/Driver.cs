@@ -1,5 +1,5 @@
 // Part of the engine stand-in: the person at the screen. There is no touch screen or window: the player
-// and the tests press, drag, type and look through these calls, each running the frames it needs.
+// presses, drags, types and looks through these calls, each running the frames it needs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

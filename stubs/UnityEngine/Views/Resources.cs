@@ -7,14 +7,10 @@ using System.IO;
 namespace UnityEngine {
     /// <summary>
     /// Loads assets by path under Assets/Resources (without extension). Each asset is loaded once and the same
-    /// object returned after, as in Unity; the cache is emptied by EngineLoop.Reset.
+    /// object returned after, as in Unity.
     /// </summary>
     public static class Resources {
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
-
-        static Resources() {
-            EngineLoop.onReset += () => cache.Clear();
-        }
 
         public static T Load<T>(string path) where T : Object {
             return Load(path, typeof(T)) as T;
@@ -94,7 +90,7 @@ namespace UnityEngine {
 
         /// <summary>
         /// A blank sprite or texture carrying the name of art that is not there (named in a view). The same
-        /// name gives the same object until the next reset.
+        /// name gives the same object.
         /// </summary>
         internal static Object Blank(string name, Type type) {
             string key = "blank:" + type.Name + ":" + name;

@@ -235,9 +235,9 @@ namespace UnityEngine {
                 return raw == "true";
             }
             if (type.IsEnum) {
-                return Enum.Parse(type, raw.Replace('|', ','));
+                return Enum.Parse(type, raw);
             }
-            if (type.IsPrimitive || type == typeof(decimal)) {
+            if (type.IsPrimitive) {
                 return Convert.ChangeType(raw, type, CultureInfo.InvariantCulture);
             }
             if (type == typeof(Vector2)) {
@@ -248,19 +248,7 @@ namespace UnityEngine {
                 float[] v = this.Floats(raw, 2, 3);
                 return new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0f);
             }
-            if (type == typeof(Vector4)) {
-                float[] v = this.Floats(raw, 4, 4);
-                return new Vector4(v[0], v[1], v[2], v[3]);
-            }
-            if (type == typeof(Rect)) {
-                float[] v = this.Floats(raw, 4, 4);
-                return new Rect(v[0], v[1], v[2], v[3]);
-            }
             if (type == typeof(Color)) {
-                if (raw.StartsWith("#") && (raw.Length == 7 || raw.Length == 9)) {
-                    uint rgba = uint.Parse(raw.Substring(1), NumberStyles.HexNumber) << (raw.Length == 7 ? 8 : 0) | (raw.Length == 7 ? 0xffu : 0u);
-                    return new Color((rgba >> 24) / 255f, (rgba >> 16 & 0xff) / 255f, (rgba >> 8 & 0xff) / 255f, (rgba & 0xff) / 255f);
-                }
                 float[] v = this.Floats(raw, 3, 4);
                 return new Color(v[0], v[1], v[2], v.Length > 3 ? v[3] : 1f);
             }
@@ -281,18 +269,6 @@ namespace UnityEngine {
             }
             if (typeof(Object).IsAssignableFrom(type)) {
                 return this.Reference(this.Unquote(raw), type);
-            }
-            if (raw.StartsWith("{") && raw.EndsWith("}")) {
-                // A serializable class or struct: {field=value, ...}
-                object o = current != null ? current : Activator.CreateInstance(type);
-                foreach (string pair in this.SplitTop(raw.Substring(1, raw.Length - 2))) {
-                    int eq = pair.IndexOf('=');
-                    if (eq <= 0) {
-                        this.Fail("expected field=value, got '" + pair + "'");
-                    }
-                    this.SetMember(o, pair.Substring(0, eq).Trim(), pair.Substring(eq + 1).Trim());
-                }
-                return o;
             }
             this.Fail("cannot read '" + raw + "' as " + type.Name);
             return null;
@@ -452,9 +428,9 @@ namespace UnityEngine {
                 char ch = s[i];
                 if (ch == '"') {
                     i = this.EndQuote(s, i);
-                } else if (ch == '(' || ch == '[' || ch == '{') {
+                } else if (ch == '(' || ch == '[') {
                     depth++;
-                } else if (ch == ')' || ch == ']' || ch == '}') {
+                } else if (ch == ')' || ch == ']') {
                     depth--;
                 } else if (ch == ',' && depth == 0) {
                     result.Add(s.Substring(start, i - start).Trim());
@@ -474,9 +450,9 @@ namespace UnityEngine {
                 char ch = s[i];
                 if (ch == '"') {
                     i = this.EndQuote(s, i);
-                } else if (ch == '(' || ch == '[' || ch == '{') {
+                } else if (ch == '(' || ch == '[') {
                     depth++;
-                } else if ((ch == ')' || ch == ']' || ch == '}') && --depth == 0) {
+                } else if ((ch == ')' || ch == ']') && --depth == 0) {
                     return i;
                 }
             }
