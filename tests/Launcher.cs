@@ -11,6 +11,9 @@ public sealed class Launcher : IDisposable {
 
     public readonly string Data = Path.Combine(Path.GetTempPath(), "solitaire-test-" + Guid.NewGuid().ToString("N"));
 
+    /// <summary>Another host.json for the host stand-in (SOLITAIRE_HOST_JSON), when set.</summary>
+    public string HostJson;
+
     /// <summary>
     /// Runs <c>dotnet Player.dll [--fresh] --data DIR script</c> with the commands as the script and returns
     /// what it printed. Without <paramref name="fresh"/> the folder's progress is kept (a later launch).
@@ -30,6 +33,9 @@ public sealed class Launcher : IDisposable {
         info.ArgumentList.Add(this.Data);
         info.ArgumentList.Add(script);
         info.Environment["SOLITAIRE_ROOT"] = Root;
+        if (this.HostJson != null) {
+            info.Environment["SOLITAIRE_HOST_JSON"] = this.HostJson;
+        }
         using (Process p = Process.Start(info)) {
             var errors = p.StandardError.ReadToEndAsync();
             string output = p.StandardOutput.ReadToEnd();

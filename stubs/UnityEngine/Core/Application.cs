@@ -62,9 +62,15 @@ namespace UnityEngine {
             Debug.Log("Application.Quit()");
         }
 
-        /// <summary>The stand-in draws nothing, so there is no frame to capture; the request is logged.</summary>
+        /// <summary>
+        /// The stand-in draws nothing, so the capture is a blank PNG of the screen's size; a relative name is
+        /// under persistentDataPath, as on Android.
+        /// </summary>
         public static void CaptureScreenshot(string filename) {
-            Debug.Log("Application.CaptureScreenshot(" + filename + "): nothing is drawn, no file written");
+            string path = Path.Combine(persistentDataPath, filename);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllBytes(path, ImageConversion.BlankPng(Screen.width, Screen.height));
+            Debug.Log("Application.CaptureScreenshot wrote " + path);
         }
     }
 }

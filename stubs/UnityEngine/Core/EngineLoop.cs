@@ -39,7 +39,7 @@ namespace UnityEngine {
             RunFrames((int)Math.Ceiling(seconds / Time.kStep - 1e-6));
         }
 
-        /// <summary>One frame: posted actions, Start, Update, coroutines, LateUpdate, frame hooks,
+        /// <summary>One frame: posted actions, Start, Update, coroutines, LateUpdate, OnGUI, frame hooks,
         /// destroys, then time moves on by 1/60 s.</summary>
         public static void Step() {
             inFrame = true;
@@ -60,6 +60,10 @@ namespace UnityEngine {
             Coroutine.ResumeAll();
             foreach (Component c in components.ToArray()) {
                 if (c.m_Msg.lateUpdate != null && c is MonoBehaviour mb && mb.m_EnabledState && mb.m_Started && !mb.m_Destroyed) Messages.Call(mb, c.m_Msg.lateUpdate);
+            }
+            GUILayout.drawn.Clear();
+            foreach (Component c in components.ToArray()) {
+                if (c.m_Msg.onGUI != null && c is MonoBehaviour mb && mb.m_EnabledState && mb.m_Started && !mb.m_Destroyed) GUILayout.Draw(mb, c.m_Msg.onGUI);
             }
             foreach (Component c in components.ToArray()) {
                 if (!c.m_Msg.hook || c.m_Destroyed || !c.m_GameObject.activeInHierarchy || (c is Behaviour b && !b.m_Enabled)) continue;

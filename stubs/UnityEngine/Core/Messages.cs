@@ -9,7 +9,7 @@ namespace UnityEngine {
 
         /// <summary>The message methods of one component class (null where it has none).</summary>
         internal sealed class Table {
-            internal MethodInfo awake, onEnable, start, update, lateUpdate, onDisable, onDestroy;
+            internal MethodInfo awake, onEnable, start, update, lateUpdate, onGUI, onDisable, onDestroy;
             internal bool hook;
         }
 
@@ -24,6 +24,7 @@ namespace UnityEngine {
                 t.start = Find(type, "Start");
                 t.update = Find(type, "Update");
                 t.lateUpdate = Find(type, "LateUpdate");
+                t.onGUI = Find(type, "OnGUI");
                 t.onDisable = Find(type, "OnDisable");
                 t.onDestroy = Find(type, "OnDestroy");
             }

@@ -26,6 +26,9 @@ namespace UnityEngine {
 
         /// <summary>Clicks the UI object (pointer down, up, click); a Button that is not interactable ignores it.</summary>
         public static void Click(string path) {
+            if (EnterGUI(path, "Button", "")) {
+                return;
+            }
             GameObject go = Find(path);
             if (ExecuteEvents.GetEventHandler<IPointerClickHandler>(go) == null) {
                 throw new ArgumentException("nothing to click on " + path);
@@ -70,6 +73,9 @@ namespace UnityEngine {
 
         /// <summary>Types the text into the InputField (sets its text).</summary>
         public static void Type(string path, string text) {
+            if (EnterGUI(path, "TextField", text)) {
+                return;
+            }
             InputField field = Find(path).GetComponent<InputField>();
             if (field == null) {
                 throw new ArgumentException("no input field on " + path);
@@ -103,6 +109,22 @@ namespace UnityEngine {
                 }
             }
             return sb.ToString();
+        }
+
+        /// <summary>
+        /// "Owner/GUILayout.Button" or "Owner/GUILayout.TextField": hands the press or text to the first such
+        /// control that the owner's OnGUI drew, and runs the frames of the typing or of a click.
+        /// </summary>
+        static bool EnterGUI(string path, string kind, string value) {
+            string control = "/GUILayout." + kind;
+            if (!path.EndsWith(control)) {
+                return false;
+            }
+            if (!GUILayout.Enter(Find(path.Substring(0, path.Length - control.Length)), kind, value)) {
+                throw new ArgumentException("no " + kind + " drawn on " + path);
+            }
+            EngineLoop.RunFrames(kind == "Button" ? 3 : 1);
+            return true;
         }
 
         static void PressAndRelease(GameObject ui, Vector3 point) {
@@ -240,6 +262,14 @@ namespace UnityEngine {
             sb.Append(' ', depth * 2).Append(t.name).Append(" (").Append(Number(p.x)).Append(", ").Append(Number(p.y)).Append(')');
             Describe(t.gameObject, sb);
             sb.Append('\n');
+            List<GUILayout.Control> controls;
+            if (GUILayout.drawn.TryGetValue(t.gameObject, out controls)) {
+                foreach (GUILayout.Control c in controls) {
+                    sb.Append(' ', depth * 2 + 2).Append("GUILayout.").Append(c.kind).Append(" (").Append(Number(p.x)).Append(", ")
+                        .Append(Number(p.y)).Append(") ").Append(c.kind == "TextField" ? "input=" : "").Append(Quote(c.text))
+                        .Append(c.kind == "Button" ? " [button]\n" : "\n");
+                }
+            }
             for (int i = 0; i < t.childCount; i++) {
                 DumpObject(t.GetChild(i), depth + 1, sb);
             }
@@ -273,7 +303,7 @@ namespace UnityEngine {
             }
             UnityEngine.UI.Toggle toggle = go.GetComponent<UnityEngine.UI.Toggle>();
             if (toggle != null) {
-                sb.Append(toggle.isOn ? " [toggle on]" : " [toggle off]");
+                sb.Append(toggle.isOn ? " [toggle on" : " [toggle off").Append(toggle.interactable ? "]" : " disabled]");
             }
             InputField input = go.GetComponent<InputField>();
             if (input != null) {
