@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// dotnet run --project player [-- [--data DIR] [--fresh] [script.txt]]
 /// Commands, one a line (blank lines and # comments skipped): wait SECONDS · click PATH · tap TARGET ·
-/// drag TARGET TARGET · toggle PATH · type PATH TEXT · key KEY · dump [PATH] · quit.
+/// drag TARGET TARGET · toggle PATH · type PATH TEXT · key KEY · resume · dump [PATH] · quit.
 /// </summary>
 public static class Program {
     public static int Main(string[] args) {
@@ -88,10 +88,16 @@ public static class Program {
             Console.Write(Driver.Dump(rest));
             return false;
         }
+        if (w[0] == "resume") {
+            // The app was left for a while and comes back: Android resumes the host's activity.
+            new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity").Call("onResume");
+            EngineLoop.RunFrames(3);
+            return true;
+        }
         int needed = w[0] == "drag" || w[0] == "type" ? 3 : 2;
         if (w.Length < needed) {
             throw new ArgumentException("usage: wait SECONDS · click PATH · tap TARGET · drag TARGET TARGET · "
-                + "toggle PATH · type PATH TEXT · key KEY · dump [PATH] · quit");
+                + "toggle PATH · type PATH TEXT · key KEY · resume · dump [PATH] · quit");
         }
         switch (w[0]) {
         case "wait": Driver.Wait(float.Parse(rest, CultureInfo.InvariantCulture)); break;

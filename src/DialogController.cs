@@ -63,6 +63,8 @@ public class DialogController : MonoBehaviour {
         Canvas canvas = GetComponent<Canvas>();
         canvas.overrideSorting = true;
         canvas.sortingLayerName = "Dialogs";
+        // The bottom banner stays hidden while any dialog exists.
+        BannerManager.GetInstance().InjectEvent(BannerManager.SourceEvent.DialogShown);
     }
 
     protected virtual void Start() {
@@ -70,6 +72,7 @@ public class DialogController : MonoBehaviour {
     }
 
     protected virtual void OnDestroy() {
+        BannerManager.GetInstance().InjectEvent(BannerManager.SourceEvent.DialogHide);
         OnDialogEventImpl(EventType.OnDestroy);
     }
 

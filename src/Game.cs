@@ -171,6 +171,7 @@ public class Game : MonoBehaviour {
     }
 
     IEnumerator Start() {
+        BannerManager.GetInstance().InjectEvent(BannerManager.SourceEvent.StartFirstFrame);
         // Waiting one frame lets the other objects' Awake and Start run before launch is reported
         // and the login time recorded.
         yield return null;

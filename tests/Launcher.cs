@@ -1,6 +1,7 @@
 // Starts the game as a person does: the built player (copied beside the tests) in a process of its own,
 // on a data folder of the test's own, playing a script of commands.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 
@@ -10,6 +11,9 @@ public sealed class Launcher : IDisposable {
     internal static readonly string Root = FindRoot(AppContext.BaseDirectory);
 
     public readonly string Data = Path.Combine(Path.GetTempPath(), "solitaire-test-" + Guid.NewGuid().ToString("N"));
+
+    /// <summary>Environment variables the launched game gets (e.g. SOLITAIRE_HOST_JSON).</summary>
+    public readonly Dictionary<string, string> Variables = new Dictionary<string, string>();
 
     /// <summary>
     /// Runs <c>dotnet Player.dll [--fresh] --data DIR script</c> with the commands as the script and returns
@@ -30,6 +34,9 @@ public sealed class Launcher : IDisposable {
         info.ArgumentList.Add(this.Data);
         info.ArgumentList.Add(script);
         info.Environment["SOLITAIRE_ROOT"] = Root;
+        foreach (KeyValuePair<string, string> variable in this.Variables) {
+            info.Environment[variable.Key] = variable.Value;
+        }
         using (Process p = Process.Start(info)) {
             var errors = p.StandardError.ReadToEndAsync();
             string output = p.StandardOutput.ReadToEnd();

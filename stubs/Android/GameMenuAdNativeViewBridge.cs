@@ -12,9 +12,10 @@ namespace AndroidHost {
         }
 
         /// <summary>
-        /// Where the native view would sit, in screen pixels; nothing is drawn.
+        /// Where the native view sits, in screen pixels; nothing is drawn.
         /// </summary>
         public void updateRect(int left, int right, int top, int bottom) {
+            HostConfig.Log("native ad " + this.mVmId + " rect left=" + left + " right=" + right + " top=" + top + " bottom=" + bottom);
         }
 
         public void setVisibleByUnity() {

@@ -22,6 +22,13 @@ namespace AndroidHost {
         /// <summary>
         /// Loaded virtual modules: vmid to the source type it was loaded with.
         /// </summary>
+        /// <summary>
+        /// The host's record of the user's GDPR consent.
+        /// </summary>
+        private static string sConsentFile {
+            get { return Path.Combine(Application.persistentDataPath, "host_gdpr_consent"); }
+        }
+
         private Dictionary<int, int> mLoadedAds = new Dictionary<int, int>();
         private RewardedVideoUnityBridge mVideoBridge = new RewardedVideoUnityBridge();
 
@@ -64,13 +71,8 @@ namespace AndroidHost {
             case 4302:
                 HostConfig.Log("hide ad " + arg1);
                 break;
-            case 4304: // launch interstitial
-                int launchVmid = HostConfig.GetInt(0, "ads", "launch_vmid");
-                if (this.mLoadedAds.ContainsKey(launchVmid)) {
-                    this.ShowAd(launchVmid);
-                } else {
-                    HostConfig.Log("launch interstitial not loaded");
-                }
+            case 4304: // launch interstitial: the host's own module, loaded with the app, shown and closed at once
+                HostConfig.Log(HostConfig.GetBool("ads", "fill") ? "show launch interstitial" : "launch interstitial not loaded");
                 break;
             case 4103:
                 HostConfig.Log("toast " + extra);
@@ -90,13 +92,21 @@ namespace AndroidHost {
             case 4104:
                 this.CheckRedeemCode(extra);
                 break;
-            case 4407: // is the user under GDPR?
-                Reply("GDPRController", "HandleGDPRMessage", 4407, HostConfig.GetBool("gdpr_region") ? 1 : 0, 0, string.Empty);
+            case 4407: // must the user still be asked for consent under GDPR?
+                bool ask = HostConfig.GetBool("gdpr_region") && !File.Exists(sConsentFile);
+                Reply("GDPRController", "HandleGDPRMessage", 4407, ask ? 1 : 0, 0, string.Empty);
                 break;
             case 4404:
+                File.WriteAllText(sConsentFile, "agreed");
                 HostConfig.Log("GDPR agreed");
                 break;
-            case 4405:
+            case 4405: // delete the user's data (arg1 1 from the consent guide, 2 from settings); it needs the network
+                if (Application.internetReachability == NetworkReachability.NotReachable) {
+                    HostConfig.Log("GDPR data deletion failed: no network");
+                    Reply("GDPRController", "HandleGDPRMessage", 4499, 0, 0, string.Empty);
+                    break;
+                }
+                File.Delete(sConsentFile);
                 HostConfig.Log("GDPR disagreed, user data deleted (arg1=" + arg1 + ")");
                 Reply("GDPRController", "HandleGDPRMessage", 4499, 1, 0, string.Empty);
                 break;
@@ -113,6 +123,13 @@ namespace AndroidHost {
                 HostConfig.Log("unknown message " + what + " " + arg1 + " " + arg2 + " " + extra);
                 break;
             }
+        }
+
+        /// <summary>
+        /// The app comes back to the foreground: the host asks the game for its resume interstitial.
+        /// </summary>
+        public void onResume() {
+            Reply("AdManager", "HandleMessage", 4319, 0, 0, string.Empty);
         }
 
         public SharedPreferences getSharedPreferences(string name, int mode) {

@@ -1,6 +1,7 @@
 // Engine stand-in: UnityEngine.Application (paths from settings, platform, Quit).
 using System;
 using System.IO;
+using System.Text.Json.Nodes;
 
 namespace UnityEngine {
     public enum RuntimePlatform { Android = 11 }
@@ -20,7 +21,13 @@ namespace UnityEngine {
             get { return RuntimePlatform.Android; }
         }
 
-        public static NetworkReachability internetReachability { get; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        /// <summary>The device's network, which the host stand-in's host.json can turn off ("network": false).</summary>
+        public static NetworkReachability internetReachability {
+            get {
+                JsonNode network = AndroidHost.HostConfig.Get("network");
+                return network != null && !network.GetValue<bool>() ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+            }
+        }
 
         /// <summary>The project root (holding Assets/): SOLITAIRE_ROOT, else the folder holding Solitaire.sln above the program.</summary>
         internal static string projectRoot {
