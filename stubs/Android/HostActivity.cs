@@ -20,15 +20,15 @@ namespace AndroidHost {
         private static readonly string[] sStoreKeys = { "backdrop", "theme", "cardface", "cardback" };
 
         /// <summary>
-        /// Loaded virtual modules: vmid to the source type it was loaded with.
-        /// </summary>
-        /// <summary>
         /// The host's record of the user's GDPR consent.
         /// </summary>
         private static string sConsentFile {
             get { return Path.Combine(Application.persistentDataPath, "host_gdpr_consent"); }
         }
 
+        /// <summary>
+        /// Loaded virtual modules: vmid to the source type it was loaded with.
+        /// </summary>
         private Dictionary<int, int> mLoadedAds = new Dictionary<int, int>();
         private RewardedVideoUnityBridge mVideoBridge = new RewardedVideoUnityBridge();
 
