@@ -1,6 +1,7 @@
 // Starts the game as a person does: the built player (copied beside the tests) in a process of its own,
 // on a data folder of the test's own, playing a script of commands.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 
@@ -11,8 +12,8 @@ public sealed class Launcher : IDisposable {
 
     public readonly string Data = Path.Combine(Path.GetTempPath(), "solitaire-test-" + Guid.NewGuid().ToString("N"));
 
-    /// <summary>Another host.json for the host stand-in (SOLITAIRE_HOST_JSON), when set.</summary>
-    public string HostJson;
+    /// <summary>Environment variables the launched game gets (e.g. SOLITAIRE_HOST_JSON).</summary>
+    public readonly Dictionary<string, string> Variables = new Dictionary<string, string>();
 
     /// <summary>
     /// Runs <c>dotnet Player.dll [--fresh] --data DIR script</c> with the commands as the script and returns
@@ -33,8 +34,8 @@ public sealed class Launcher : IDisposable {
         info.ArgumentList.Add(this.Data);
         info.ArgumentList.Add(script);
         info.Environment["SOLITAIRE_ROOT"] = Root;
-        if (this.HostJson != null) {
-            info.Environment["SOLITAIRE_HOST_JSON"] = this.HostJson;
+        foreach (KeyValuePair<string, string> variable in this.Variables) {
+            info.Environment[variable.Key] = variable.Value;
         }
         using (Process p = Process.Start(info)) {
             var errors = p.StandardError.ReadToEndAsync();

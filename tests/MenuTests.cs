@@ -17,8 +17,9 @@ public class MenuTests {
         JsonNode host = JsonNode.Parse(File.ReadAllText(Path.Combine(Launcher.Root, "stubs", "Android", "host.json")));
         change(host);
         Directory.CreateDirectory(player.Data);
-        player.HostJson = Path.Combine(player.Data, "host.json");
-        File.WriteAllText(player.HostJson, host.ToJsonString());
+        string file = Path.Combine(player.Data, "host.json");
+        File.WriteAllText(file, host.ToJsonString());
+        player.Variables["SOLITAIRE_HOST_JSON"] = file;
     }
 
     static string Command(string command) {
