@@ -277,9 +277,9 @@ public class DialogGameResultController : DialogController
       panelDrawReward.gameObject.SetActive(true);
       drawRewardCard.onAquireRewardEvent += AquireReward;
 
-      // Coin rewards are multiplied by the activity's chestOnWinCoinTimes when the activity is
-      // ready, and by 1 otherwise.
-      drawRewardCard.InitPanelDrawCards(RewardCardController.CreateRandomRewards(Activity.isReady ? Activity.chestOnWinCoinTimes : 1f));
+      // Coin rewards are multiplied by the activity's chestOnWinCoinTimes when its chest config is
+      // in use, and by 1 otherwise.
+      drawRewardCard.InitPanelDrawCards(RewardCardController.CreateRandomRewards(usingActivityConfig ? Activity.chestOnWinCoinTimes : 1f));
 
       drawRewardCard.shouldShowUnselectedCards = true;
 

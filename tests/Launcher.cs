@@ -11,6 +11,9 @@ public sealed class Launcher : IDisposable {
 
     public readonly string Data = Path.Combine(Path.GetTempPath(), "solitaire-test-" + Guid.NewGuid().ToString("N"));
 
+    /// <summary>The root the launches read Assets/ and host.json from (SOLITAIRE_ROOT); a test may point it at a copy.</summary>
+    public string ProjectRoot = Root;
+
     /// <summary>
     /// Runs <c>dotnet Player.dll [--fresh] --data DIR script</c> with the commands as the script and returns
     /// what it printed. Without <paramref name="fresh"/> the folder's progress is kept (a later launch).
@@ -29,7 +32,7 @@ public sealed class Launcher : IDisposable {
         info.ArgumentList.Add("--data");
         info.ArgumentList.Add(this.Data);
         info.ArgumentList.Add(script);
-        info.Environment["SOLITAIRE_ROOT"] = Root;
+        info.Environment["SOLITAIRE_ROOT"] = this.ProjectRoot;
         using (Process p = Process.Start(info)) {
             var errors = p.StandardError.ReadToEndAsync();
             string output = p.StandardOutput.ReadToEnd();

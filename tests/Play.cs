@@ -3,8 +3,9 @@ using System.Linq;
 
 /// <summary>Script pieces: the new player's daily reward and card moves.</summary>
 public static class Play {
-    /// <summary>Waits for the daily reward dialog, picks the first card and closes it.</summary>
-    public const string TakeReward = "wait 3\nclick DrawRewardCard/Card1/Back\nwait 6\nclick DrawRewardCard/Button\nwait 1";
+    /// <summary>Waits for the daily reward dialog, picks the first card and closes it, then the campaign's summary.</summary>
+    public const string TakeReward = "wait 3\nclick DrawRewardCard/Card1/Back\nwait 6\nclick DrawRewardCard/Button\nwait 1"
+        + "\nclick ActivitySummary(Clone)/Close\nwait 1";
 
     /// <summary>Preset deal 0 won: every pair up to the one that takes the last stock card ...</summary>
     public const string ToLastStockCard = "KC JS-2C 10C-3C 5C-8H JC-2H AS-QH 8S-5D 3H-10D KD 4H-9D D 6H-7H KH D D D 7C-6S D "

@@ -21,7 +21,7 @@ public static class IapManager {
 
     private static readonly HashSet<int> sPurchased = new HashSet<int>();
     private static readonly List<Action<int, bool>> sListeners = new List<Action<int, bool>>();
-    private static readonly Dictionary<string, List<Action<string>>> sHandles = new Dictionary<string, List<Action<string>>>();
+    private static readonly Dictionary<string, Action<string>> sHandles = new Dictionary<string, Action<string>>();
 
     public static bool IsPurchased(int id) {
         return sPurchased.Contains(id);
@@ -51,15 +51,10 @@ public static class IapManager {
     }
 
     /// <summary>
-    /// Runs once, with the sku, when that sku is bought.
+    /// Runs once, with the sku, when that sku is bought; a later handle for the same sku replaces it.
     /// </summary>
     public static void AddHandle(string skuid, Action<string> handle) {
-        List<Action<string>> handles;
-        if (!sHandles.TryGetValue(skuid, out handles)) {
-            handles = new List<Action<string>>();
-            sHandles[skuid] = handles;
-        }
-        handles.Add(handle);
+        sHandles[skuid] = handle;
     }
 
     /// <summary>
@@ -71,15 +66,13 @@ public static class IapManager {
     }
 
     /// <summary>
-    /// Tests only: a sku is bought; its pending handles run once.
+    /// Tests only: a sku is bought; its pending handle runs once.
     /// </summary>
     internal static void MarkPurchasedForTest(string skuid) {
-        List<Action<string>> handles;
-        if (sHandles.TryGetValue(skuid, out handles)) {
+        Action<string> handle;
+        if (sHandles.TryGetValue(skuid, out handle)) {
             sHandles.Remove(skuid);
-            foreach (Action<string> handle in handles) {
-                handle(skuid);
-            }
+            handle(skuid);
         }
     }
 

@@ -175,7 +175,7 @@ namespace UnityEngine {
             }
         }
 
-        void SetFields(Component c, string args) {
+        void SetFields(object c, string args) {
             if (args == null) {
                 return;
             }
@@ -269,6 +269,12 @@ namespace UnityEngine {
             }
             if (typeof(Object).IsAssignableFrom(type)) {
                 return this.Reference(this.Unquote(raw), type);
+            }
+            if (type.IsSerializable && type.IsClass && raw.StartsWith("(") && raw.EndsWith(")")) {
+                // A [Serializable] class of the game's own, written as (field=value, ...).
+                object value = Activator.CreateInstance(type);
+                this.SetFields(value, raw.Substring(1, raw.Length - 2));
+                return value;
             }
             this.Fail("cannot read '" + raw + "' as " + type.Name);
             return null;
