@@ -60,8 +60,8 @@ public class Prechecker {
 	}
 
 	/// <summary>
-	/// Params must be an array of mutex strings. Any one found in the stored list gives false, and
-	/// an empty array gives true.
+	/// Params must be an array of mutex strings. Any one that is a whole entry of the stored
+	/// comma-separated list gives false, and an empty array gives true.
 	/// </summary>
 	public static bool ActivityMutexAvailable(JSONNode parameters)
 	{
@@ -72,7 +72,7 @@ public class Prechecker {
 		for (int i = 0; result && i < mutexArray.Count; i++)
 		{
 			string mutexString = mutexArray[i];
-			result = !mutexStrings.Contains(mutexString);
+			result = Array.IndexOf(mutexStrings.Split(','), mutexString) < 0;
 		}
 		return result;
 	}

@@ -171,7 +171,7 @@ public class CampaignPackTests : IClassFixture<CampaignPackTests.Game> {
         string mutexes = Prefs.Instance.GetString("activity_mutexs");
         Prefs.Instance.SetString("activity_mutexs", "winter_pack,spring_pack");
         Assert.True(check("{\"function\":\"ActivityMutexAvailable\",\"params\":[]}"));
-        Assert.True(check("{\"function\":\"ActivityMutexAvailable\",\"params\":[\"summer_pack\"]}"));
+        Assert.True(check("{\"function\":\"ActivityMutexAvailable\",\"params\":[\"summer_pack\",\"pack\"]}"));
         Assert.False(check("{\"function\":\"ActivityMutexAvailable\",\"params\":[\"summer_pack\",\"spring_pack\"]}"));
         Prefs.Instance.SetString("activity_mutexs", mutexes);
         OwnedItems.GetInstance().SetOwnedCount(2000002, 0);
