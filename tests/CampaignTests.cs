@@ -15,8 +15,8 @@ public class CampaignTests {
     const string BackdropsOwned = "{\"strings\":{\"owned_items\":\"2000001:1,2000002:1,2000003:1\"}}";
 
     /// <summary>Wins preset deal 0 and opens the chest up to the first card.</summary>
-    static readonly string WinAndOpenChest = string.Join("\n", Play.Moves(Play.ToLastStockCard + " " + Play.ToWin), "click ButtonSkipCelebrate", "wait 3",
-        "click ButtonGetReward", "wait 1", "dump PanelReward", "click ButtonChest", "wait 3",
+    static readonly string WinAndOpenChest = string.Join("\n", Play.Moves(Play.ToLastStockCard + " " + Play.ToWin),
+        "click ButtonSkipCelebrate", "wait 3", "click ButtonGetReward", "wait 1", "dump PanelReward", "click ButtonChest", "wait 3",
         "click PanelDrawReward/DrawRewardCard/Card1/Back");
 
     static string Config {
@@ -43,7 +43,7 @@ public class CampaignTests {
             string summary = run.After("dump ActivitySummary(Clone)");
             Assert.True(summary.Contains(before) || summary.Contains(Remaining(end)), summary);
             Assert.Contains("ButtonPack", summary);
-            Assert.Contains("solitaire_game_open", run.After("click ButtonNew"));
+            Assert.Contains("deal used time", run.After("wait 4"));
             Assert.DoesNotContain("ActivitySummary", run.After("dump DialogManager"));
         }
     }
