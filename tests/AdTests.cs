@@ -114,6 +114,7 @@ public class AdTests {
             Program.Main(new[] { "--fresh", "--data", data, script });
         } finally {
             Console.SetOut(console);
+            Launcher.ClearEngine();
             File.Delete(script);
             Directory.Delete(data, true);
         }
@@ -134,9 +135,9 @@ public class AdTests {
                 Menu, "click DialogGameMenu(Clone)/Close", "wait 1", "wait 17", "wait 4");
             Assert.DoesNotContain("show ad 7983", run.After("wait 3"));
             Assert.Contains("[host] hide ad 7983", run.After("wait 3"));
-            Assert.Contains("[host] show ad 7983", run.After("wait 1"));
+            Assert.Contains("[host] show ad 7983", run.After("wait 1", 1));
             Assert.Contains("[host] hide ad 7983", run.After("click ButtonGame"));
-            Assert.Contains("[host] show ad 7983", run.After("wait 1", 2));
+            Assert.Contains("[host] show ad 7983", run.After("wait 1", 3));
             Assert.DoesNotContain("7983", run.After("wait 17"));
             string reload = run.After("wait 4");
             Assert.Contains("VMID Loaded == 7983", reload);
@@ -153,7 +154,7 @@ public class AdTests {
                 Assert.Contains("+ DialogManager/ForegroundCanvas/DialogGameMenu(Clone)/Frame/" + ad[1] + "/NativeAd", menu);
                 Assert.DoesNotContain("NormalHeader", menu);
                 Assert.Matches(@"\[host\] native ad 7984 rect left=\d+ right=\d+ top=\d+ bottom=\d+", menu);
-                string closed = run.After("wait 1", 2);
+                string closed = run.After("wait 1", 3);
                 Assert.True(closed.IndexOf("[host] native ad 7984 gone") < closed.IndexOf("[host] native ad 7984 destroyed"));
             }
         }
@@ -202,7 +203,7 @@ public class AdTests {
                 "click WingBox/Button", "wait 1", "click DialogUseMagic(Clone)/Video", "wait 1", "click ButtonMagicStick", "wait 1",
                 "click DialogUseMagic(Clone)/Cancel", "wait 1", NewGame, "click ButtonDraw", "wait 120", "wait 6");
             Assert.DoesNotContain("WingBox", run.After("wait 119"));
-            Assert.Contains("+ UI/WingBox/Button (-4.60, 4.60) sprite=wing_box [button]", run.After("wait 1", 1));
+            Assert.Contains("+ UI/WingBox/Button (-4.60, 4.60) sprite=wing_box [button]", run.After("wait 1", 2));
             Assert.Contains("\"WATCH A SHORT VIDEO TO GET A FREE WILD CARD.\"", run.After("click WingBox/Button"));
             string video = run.After("click DialogUseMagic(Clone)/Video");
             Assert.Equal(1, Count(video, @"\[host\] rewarded video played"));

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 
 /// <summary>One player's data folder and the launches of the game on it.</summary>
 public sealed class Launcher : IDisposable {
@@ -55,6 +56,13 @@ public sealed class Launcher : IDisposable {
     public void Dispose() {
         if (Directory.Exists(this.Data)) {
             Directory.Delete(this.Data, true);
+        }
+    }
+
+    /// <summary>Ends a game run in this process: every object it left goes, the kept-on-load ones too.</summary>
+    public static void ClearEngine() {
+        foreach (UnityEngine.GameObject go in UnityEngine.EngineLoop.roots.ToList()) {
+            UnityEngine.EngineLoop.DestroyNow(go);
         }
     }
 
