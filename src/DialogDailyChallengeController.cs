@@ -19,6 +19,20 @@ public class DialogDailyChallengeController : DialogController {
     /// </summary>
     [SerializeField]
     private DayItem dayItemTemplate;
+    /// <summary>
+    /// The month's counted wins (the result dialog's valid_win_token) against the chests at 3, 5 and 7.
+    /// </summary>
+    [SerializeField]
+    private Text textWonDays;
+    [SerializeField]
+    private Image progressFill;
+    [SerializeField]
+    private ProgressBar progressBar;
+    /// <summary>
+    /// The open look of the chests at 3, 5 and 7, shown once the result dialog has set their flag.
+    /// </summary>
+    [SerializeField]
+    private GameObject[] chestsOpen;
 
     [HideInInspector]
     public Game game;
@@ -59,6 +73,7 @@ public class DialogDailyChallengeController : DialogController {
 
         this.textMonth.text = mToday.ToString("MMMM yyyy", CultureInfo.InvariantCulture).ToUpper();
         int days = DateTime.DaysInMonth(mToday.Year, mToday.Month);
+        int won = 0;
         for (int day = 1; day <= days; ++day) {
             DayItem item = Instantiate(dayItemTemplate, dayContainer);
             item.name = "Day" + day;
@@ -68,11 +83,29 @@ public class DialogDailyChallengeController : DialogController {
                 item.state = DayItem.State.UNAVAILABLE;
             } else if (DailyChallengeRecords.Instance.HasRecord(mToday.Year, mToday.Month, day)) {
                 item.state = DayItem.State.ACHIEVED;
+                ++won;
             } else {
                 item.state = DayItem.State.AVAILABLE;
             }
             item.GetComponentInChildren<Button>().onClick.AddListener(() => Select(item));
             mDayItems.Add(item);
+        }
+
+        // A month with no won day yet starts the tokens and the chests over.
+        string[] chestTags = new string[] { "daily_chest_3", "daily_chest_5", "daily_chest_7" };
+        if (won == 0) {
+            Prefs.Instance.SetInt("valid_win_token", 0);
+            foreach (string tag in chestTags) {
+                Prefs.Instance.SetInt(tag, 0);
+            }
+            Prefs.Instance.Save();
+        }
+        int tokens = Prefs.Instance.GetInt("valid_win_token");
+        this.textWonDays.text = tokens + "/7";
+        this.progressFill.fillAmount = tokens / 7f;
+        this.progressBar.ForceUpdateHeadPosition();
+        for (int i = 0; i < chestTags.Length; ++i) {
+            this.chestsOpen[i].SetActive(Prefs.Instance.GetInt(chestTags[i]) == 1);
         }
 
         DayItem awarded = mAwardDay > 0 && mAward == 1 ? mDayItems[mAwardDay - 1] : null;
