@@ -245,7 +245,13 @@ static class Solver {
         if (!seen.Add((gone, next, recycles))) {
             return false;
         }
-        List<int> open = Enumerable.Range(0, 28).Where(place => (gone >> place & 1) == 0 && Free(gone, place)).ToList();
+        // The bottom rows first, then the stock's and the waste's top cards.
+        List<int> open = new List<int>();
+        for (int place = 27; place >= 0; place--) {
+            if ((gone >> place & 1) == 0 && Free(gone, place)) {
+                open.Add(place);
+            }
+        }
         int stock = 28 + next;
         while (stock < 52 && (gone >> stock & 1) == 1) {
             stock++;
@@ -255,14 +261,20 @@ static class Solver {
             waste--;
         }
         open.AddRange(new[] { stock, waste }.Where(place => place >= 28 && place < 52));
-        for (int a = 0; a < open.Count; a++) {
-            for (int b = a; b < open.Count; b++) {
-                int sum = cards[open[a]] / 4 + cards[open[b]] / 4 + 2;
-                if (a == b ? sum != 26 : sum != 13) {
-                    continue;
-                }
-                moves.Add(Name(cards[open[a]]) + (a == b ? "" : "-" + Name(cards[open[b]])));
-                if (Search(cards, gone | 1UL << open[a] | 1UL << open[b], next, recycles, seen, moves)) {
+        // A free King goes alone at once: taking it never spoils a line.
+        int king = open.FirstOrDefault(place => cards[place] / 4 == 12, -1);
+        if (king >= 0) {
+            moves.Add(Name(cards[king]));
+            if (Search(cards, gone | 1UL << king, next, recycles, seen, moves)) {
+                return true;
+            }
+            moves.RemoveAt(moves.Count - 1);
+            return false;
+        }
+        foreach (int a in open) {
+            foreach (int b in open.Where(b => b > a && cards[a] / 4 + cards[b] / 4 == 11)) {
+                moves.Add(Name(cards[a]) + "-" + Name(cards[b]));
+                if (Search(cards, gone | 1UL << a | 1UL << b, next, recycles, seen, moves)) {
                     return true;
                 }
                 moves.RemoveAt(moves.Count - 1);
