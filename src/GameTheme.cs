@@ -91,6 +91,14 @@ public class GameTheme {
     }
 
     /// <summary>
+    /// The item in use for a type: the picker marks it.
+    /// </summary>
+    public int GetSelectedId(ThemeConfigType type) {
+        return GetSelectedId(type == ThemeConfigType.Backdrop ? KEY_SELECTED_BACKGROUND : type == ThemeConfigType.CardFace
+            ? KEY_SELECTED_CARD_FACE : type == ThemeConfigType.CardBack ? KEY_SELECTED_CARD_BACK : KEY_SELECTED_THEME);
+    }
+
+    /// <summary>
     /// The item chosen for a part, else the main theme, else the default theme.
     /// </summary>
     int GetSelectedId(string key) {
@@ -107,6 +115,17 @@ public class GameTheme {
         return bundle.LoadAsset<Sprite>(Path.Combine(ThemePathUtils.GetAssetParentPath(idStr), assetName + ".png"));
     }
 
+    /// <summary>
+    /// The one image that an item keeps right in the folder (its thumbnail lies deeper): each item
+    /// names its own backdrop and card back art.
+    /// </summary>
+    Sprite LoadFolderSprite(int id, string folder) {
+        string prefix = ThemePathUtils.GetAssetParentPath(id + string.Empty) + "/" + folder + "/";
+        AssetBundle bundle = AssetBundleUtils.LoadFromLocalFile(ThemePathUtils.GetBundlePath(id + string.Empty));
+        string name = System.Array.Find(bundle.GetAllAssetNames(), n => n.StartsWith(prefix) && n.IndexOf('/', prefix.Length) < 0);
+        return bundle.LoadAsset<Sprite>(name);
+    }
+
     void LoadCardFaces() {
         int id = GetSelectedId(KEY_SELECTED_CARD_FACE);
         for (int i = 0; i < this.mCardFaceSprites.Length; i++) {
@@ -115,14 +134,14 @@ public class GameTheme {
     }
 
     void LoadCardBack() {
-        this.mCardBackSprite = LoadSprite(GetSelectedId(KEY_SELECTED_CARD_BACK), "CardBack/back");
+        this.mCardBackSprite = LoadFolderSprite(GetSelectedId(KEY_SELECTED_CARD_BACK), "CardBack");
     }
 
     /// <summary>
     /// Shows the backdrop on the scene's "Backdrop" object (a SpriteRenderer) when there is one.
     /// </summary>
     void LoadBackdrop() {
-        Sprite backdropSprite = LoadSprite(GetSelectedId(KEY_SELECTED_BACKGROUND), "Backdrop/desk");
+        Sprite backdropSprite = LoadFolderSprite(GetSelectedId(KEY_SELECTED_BACKGROUND), "Backdrop");
         GameObject backdrop = GameObject.Find("Backdrop");
         if (backdrop != null) {
             backdrop.GetComponent<SpriteRenderer>().sprite = backdropSprite;

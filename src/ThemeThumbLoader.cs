@@ -29,11 +29,11 @@ public class ThemeThumbLoader : Observable {
 	}
 
 	/// <summary>
-	/// The cache filename is url.GetHashCode(). Two URLs with the same hash share one file. A null
-	/// url throws.
+	/// The cache filename is the url's hash code, worked out the same in every run (string.GetHashCode
+	/// changes from run to run on .NET). Two URLs with the same hash share one file. A null url throws.
 	/// </summary>
 	public static string GetCacheFullPath(string url) {
-		string fileName = (url).GetHashCode () + string.Empty; // 用hashCode值进行缓存
+		string fileName = System.Linq.Enumerable.Aggregate(url, 0, (h, c) => h * 31 + c) + string.Empty; // 用hashCode值进行缓存
 		return Path.Combine (Application.temporaryCachePath, fileName);
 	}
 

@@ -3,6 +3,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
 
 /// <summary>One player's data folder and the launches of the game on it.</summary>
 public sealed class Launcher : IDisposable {
@@ -10,6 +13,21 @@ public sealed class Launcher : IDisposable {
     internal static readonly string Root = FindRoot(AppContext.BaseDirectory);
 
     public readonly string Data = Path.Combine(Path.GetTempPath(), "solitaire-test-" + Guid.NewGuid().ToString("N"));
+
+    /// <summary>
+    /// What the host stand-in answers (host.json, or the file SOLITAIRE_HOST_JSON names); a test may change it
+    /// before a launch. Each launch gets a copy whose store file server listens on a loopback port that was
+    /// free, so players run side by side.
+    /// </summary>
+    public readonly JsonNode Host = JsonNode.Parse(File.ReadAllText(Environment.GetEnvironmentVariable("SOLITAIRE_HOST_JSON")
+        ?? Path.Combine(Root, "stubs", "Android", "host.json")));
+
+    public Launcher() {
+        TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        this.Host["server"]["port"] = ((IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+    }
 
     /// <summary>
     /// Runs <c>dotnet Player.dll [--fresh] --data DIR script</c> with the commands as the script and returns
@@ -30,11 +48,14 @@ public sealed class Launcher : IDisposable {
         info.ArgumentList.Add(this.Data);
         info.ArgumentList.Add(script);
         info.Environment["SOLITAIRE_ROOT"] = Root;
+        info.Environment["SOLITAIRE_HOST_JSON"] = this.Data + ".host.json";
+        File.WriteAllText(this.Data + ".host.json", this.Host.ToJsonString());
         using (Process p = Process.Start(info)) {
             var errors = p.StandardError.ReadToEndAsync();
             string output = p.StandardOutput.ReadToEnd();
             p.WaitForExit();
             File.Delete(script);
+            File.Delete(this.Data + ".host.json");
             return new Session(output + errors.Result);
         }
     }

@@ -181,7 +181,7 @@ namespace AndroidHost {
 
         /// <summary>
         /// Answers a store list request with the list from host.json, its preview and downurl
-        /// files turned into addresses on the loopback file server.
+        /// files turned into addresses on the loopback file server (an address stays as it is).
         /// </summary>
         private void AnswerStoreList(int what) {
             string type = sStoreKeys[(what - 4500) / 2];
@@ -200,7 +200,7 @@ namespace AndroidHost {
                 foreach (JsonNode item in contents) {
                     JsonNode info = item["contentInfo"];
                     foreach (string key in new[] { "preview", "downurl" }) {
-                        if (info[key] != null) {
+                        if (info[key] != null && !((string)info[key]).StartsWith("http")) {
                             info[key] = baseUrl + (string)info[key];
                         }
                     }

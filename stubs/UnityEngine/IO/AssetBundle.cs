@@ -38,6 +38,11 @@ namespace UnityEngine {
             return bundle;
         }
 
+        /// <summary>The names of every asset in the bundle: their paths in the archive.</summary>
+        public string[] GetAllAssetNames() {
+            return new List<string>(this.mEntries.Keys).ToArray();
+        }
+
         public T LoadAsset<T>(string name) where T : Object {
             return this.LoadAsset(name, typeof(T)) as T;
         }

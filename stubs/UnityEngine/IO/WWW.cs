@@ -1,5 +1,6 @@
 // Part of the engine stand-in: stands in for UnityEngine.WWW. The request (file:// or http(s)://) is made
-// in full when the object is built, so every run sees the same result at the same frame.
+// in full when the object is built, and handed on over half a second of game time (progress rises, then
+// isDone), so every run sees the same result at the same frame and a load can be dropped before it ends.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -11,6 +12,7 @@ namespace UnityEngine {
         private string mUrl;
         private byte[] mBytes = new byte[0];
         private string mError;
+        private float mStart = Time.realtimeSinceStartup;
 
         public WWW(string url) {
             this.mUrl = url;
@@ -36,11 +38,11 @@ namespace UnityEngine {
         }
 
         public bool isDone {
-            get { return true; }
+            get { return this.progress >= 1f; }
         }
 
         public float progress {
-            get { return 1f; }
+            get { return Mathf.Min(1f, (Time.realtimeSinceStartup - this.mStart) / 0.5f); }
         }
 
         /// <summary>Null when the request succeeded.</summary>
