@@ -27,7 +27,8 @@ public class ThemeTests {
             player.SavePrefs(Today(0));
             string[] open = { "click ButtonThemes", "click TabBackdrop", "wait 1", "dump " + Items };
             Session first = player.Launch(false, open);
-            Assert.Equal(4, Regex.Matches(first.Text, "GetThemeBeanResult").Count);
+            // The four lists arrive during the launch, before the first command.
+            Assert.Equal(4, Regex.Matches(first.Text.Substring(0, first.Text.IndexOf("> click ButtonThemes")), "GetThemeBeanResult").Count);
             // The picker is told when the thumbnail arrives.
             Assert.Contains("Item2000004/Thumb (0.00, 0.00)\n", first.After("click TabBackdrop"));
             Assert.Contains("solitaire_background_preview obj= entrance=2000004 tab=1", first.After("wait 1"));
@@ -88,7 +89,7 @@ public class ThemeTests {
             Assert.Contains("DialogDownloadProgress(Clone)/Progress (0.00, 0.00) \"3%\"", run.After("click Item4000001"));
             Assert.Contains("Progress (0.00, 0.00) \"43%\"", run.After("dump DialogDownloadProgress(Clone)"));
             Assert.Contains("sprite=blue_waves", run.After("dump Board"));
-            Assert.DoesNotContain("sprite=back\n", run.After("dump Board"));
+            Assert.DoesNotContain("sprite=back", run.After("dump Board"));
             Assert.DoesNotContain("Dialog", run.After("dump DialogManager").Replace("DialogManager", ""));
         }
         using (Launcher player = new Launcher()) {
