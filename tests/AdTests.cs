@@ -14,13 +14,8 @@ public class AdTests {
 
     /// <summary>A player whose launches read a copy of stubs/Android/host.json changed by <paramref name="change"/>.</summary>
     static Launcher WithHost(Action<JsonNode> change) {
-        JsonNode host = JsonNode.Parse(File.ReadAllText(Path.Combine(Launcher.Root, "stubs", "Android", "host.json")));
-        change(host);
         Launcher player = new Launcher();
-        Directory.CreateDirectory(player.Data);
-        string file = Path.Combine(player.Data, "host.json");
-        File.WriteAllText(file, host.ToJsonString());
-        player.Variables["SOLITAIRE_HOST_JSON"] = file;
+        change(player.Host);
         return player;
     }
 

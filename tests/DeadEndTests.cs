@@ -115,7 +115,7 @@ public class DeadEndTests {
     }
 }
 
-/// <summary>Runs one at a time, since each test points the host stand-in at its own settings file.</summary>
+/// <summary>Runs one at a time: the tests that play the game in the test process share the engine.</summary>
 [CollectionDefinition("HostSettings", DisableParallelization = true)]
 public class HostSettingsCollection {
 }
@@ -125,20 +125,11 @@ public class DeadEndHostTests {
     const string GoldFinger = "click ButtonGoldFinger\nclick ButtonGoldFinger\nclick ButtonGoldFinger\nclick ButtonGoldFinger\nwait 1\n"
         + "type DialogGoldFinger(Clone)/Input deadend\nclick DialogGoldFinger(Clone)/Ok\nwait 1";
 
-    /// <summary>Launches with a copy of stubs/Android/host.json changed by <paramref name="change"/>.</summary>
+    /// <summary>Launches with the player's copy of host.json changed by <paramref name="change"/>.</summary>
     static Session LaunchWithHost(Action<JsonNode> change, params string[] commands) {
-        JsonNode host = JsonNode.Parse(File.ReadAllText(Path.Combine(Launcher.Root, "stubs", "Android", "host.json")));
-        change(host);
-        string file = Path.Combine(Path.GetTempPath(), "solitaire-host-" + Guid.NewGuid().ToString("N") + ".json");
-        File.WriteAllText(file, host.ToJsonString());
-        Environment.SetEnvironmentVariable("SOLITAIRE_HOST_JSON", file);
-        try {
-            using (Launcher player = new Launcher()) {
-                return player.Launch(true, commands);
-            }
-        } finally {
-            Environment.SetEnvironmentVariable("SOLITAIRE_HOST_JSON", null);
-            File.Delete(file);
+        using (Launcher player = new Launcher()) {
+            change(player.Host);
+            return player.Launch(true, commands);
         }
     }
 

@@ -12,16 +12,6 @@ public class MenuTests {
     const string ToRedeemCode = ToSettings + "\nclick ButtonAboutUs\nwait 1\nclick ButtonSupport\nwait 1";
     const string OpenConsole = "click ButtonGoldFinger\nclick ButtonGoldFinger\nclick ButtonGoldFinger\nclick ButtonGoldFinger\nwait 1";
 
-    /// <summary>Gives the launches a copy of host.json, changed; it lives in the data folder, so launch with fresh false.</summary>
-    static void Host(Launcher player, Action<JsonNode> change) {
-        JsonNode host = JsonNode.Parse(File.ReadAllText(Path.Combine(Launcher.Root, "stubs", "Android", "host.json")));
-        change(host);
-        Directory.CreateDirectory(player.Data);
-        string file = Path.Combine(player.Data, "host.json");
-        File.WriteAllText(file, host.ToJsonString());
-        player.Variables["SOLITAIRE_HOST_JSON"] = file;
-    }
-
     static string Command(string command) {
         return OpenConsole + "\ntype DialogGoldFinger(Clone)/Input " + command + "\nclick DialogGoldFinger(Clone)/Ok\nwait 1";
     }
@@ -94,10 +84,8 @@ public class MenuTests {
     [Fact]
     public void AboutShowsTheHostsBuildAndItsButtonsReachTheHost() {
         using (Launcher player = new Launcher()) {
-            Host(player, h => {
-                h["build_config"]["VERSION_CODE"] = 234;
-                h["build_config"]["VERSION_NAME"] = "2.3.4";
-            });
+            player.Host["build_config"]["VERSION_CODE"] = 234;
+            player.Host["build_config"]["VERSION_NAME"] = "2.3.4";
             Session run = player.Launch(false, Play.TakeReward, ToSettings, "click ButtonAboutUs", "wait 1",
                 "click ButtonFacebook", "click ButtonGooglePlay", "click ButtonAdChoice", "click ButtonPolicy", "click ButtonSupport");
             Assert.Contains("Version (0.00, 0.00) \"V2.3.4 (234)\"", run.After("click ButtonAboutUs"));
@@ -149,15 +137,15 @@ public class MenuTests {
     [Fact]
     public void TheVersionCheckOffersANewerBuildOrSaysThisIsTheLatest() {
         using (Launcher player = new Launcher()) {
-            Host(player, h => h["version"] = JsonNode.Parse(
-                "{\"version_number\":101,\"version_name\":\"1.0.1\",\"detail\":\"New themes.\",\"url\":\"https://example.org/update\"}"));
+            player.Host["version"] = JsonNode.Parse(
+                "{\"version_number\":101,\"version_name\":\"1.0.1\",\"detail\":\"New themes.\",\"url\":\"https://example.org/update\"}");
             Session newer = player.Launch(false, "wait 1", "dump DialogScrollText(Clone)", "click ButtonRight", "wait 1", "dump DialogManager");
             Assert.Contains("Content (0.00, 0.00) \"New themes.\"", newer.After("dump DialogScrollText(Clone)"));
             Assert.Contains("[host] open update URL https://example.org/update", newer.After("click ButtonRight"));
             Assert.DoesNotContain("DialogScrollText", newer.After("dump DialogManager"));
         }
         using (Launcher player = new Launcher()) {
-            Host(player, h => h["version"] = JsonNode.Parse("{\"version_number\":100,\"version_name\":\"1.0.0\"}"));
+            player.Host["version"] = JsonNode.Parse("{\"version_number\":100,\"version_name\":\"1.0.0\"}");
             Session same = player.Launch(false, "wait 1", "dump DialogManager");
             Assert.Contains("Content (0.00, 0.00) \"THIS IS THE LATEST VERSION.\\nv1.0.0(100)\"", same.After("dump DialogManager"));
             Assert.DoesNotContain("DialogScrollText", same.After("dump DialogManager"));
@@ -172,7 +160,7 @@ public class MenuTests {
     [Fact]
     public void GoldFingerOpensOnFourQuickTapsAndRunsEachCommand() {
         using (Launcher player = new Launcher()) {
-            Host(player, h => h["build_config"]["FORCE_ENABLE_GOLDEN_FINGER_FOR_EVEN_VERSION"] = true);
+            player.Host["build_config"]["FORCE_ENABLE_GOLDEN_FINGER_FOR_EVEN_VERSION"] = true;
             // Every move goes once "win" is on: each drag pairs a free card with any card.
             string cheat = "JS-10C 5C-JC 2C-3C AS-5D 6H-9D 2S-8S 3H-4H AC-AD JH-KD 9S-QS QC-4C 9C-5S 7S-4D 3S-KS";
             Session run = player.Launch(false, Play.TakeReward,
@@ -197,7 +185,7 @@ public class MenuTests {
     [Fact]
     public void GoldFingerTapsDoNothingWhenTheBuildDoesNotAllowIt() {
         using (Launcher player = new Launcher()) {
-            Host(player, h => h["build_config"]["VERSION_CODE"] = 101);
+            player.Host["build_config"]["VERSION_CODE"] = 101;
             Session run = player.Launch(false, Play.TakeReward, OpenConsole, OpenConsole, "dump DialogManager");
             Assert.Contains("FORCE_ENABLE_GOLDEN_FINGER_FOR_EVEN_VERSION = False", run.Text);
             Assert.DoesNotContain("DialogGoldFinger", run.After("dump DialogManager"));
