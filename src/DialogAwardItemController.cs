@@ -71,9 +71,9 @@ public class DialogAwardItemController : DialogController
         if (bean.type == ThemeConfigType.Backdrop)
         {
             Prefs.Instance.SetInt("selected_background", bean.id);
-            // Using the award consumes one unseen count and notifies badge listeners. The count is
-            // not clamped at zero.
-            Prefs.Instance.SetInt("unseen_new_backdrop_count", Prefs.Instance.GetInt("unseen_new_backdrop_count") - 1);
+            // Using the award consumes one unseen count, not below zero (the picker may have cleared
+            // it during the deal), and notifies badge listeners.
+            Prefs.Instance.SetInt("unseen_new_backdrop_count", System.Math.Max(0, Prefs.Instance.GetInt("unseen_new_backdrop_count") - 1));
             Notification.Publisher.Instance.Publish("unseen_backdrop_change", null);
             GameTheme.instance.ChangeConfig(ThemeConfigType.Backdrop, string.Concat(bean.id));
             AppUtils.Upload101WithTab("solitaire_background_use", string.Empty, (int)bean.tab);
@@ -82,7 +82,7 @@ public class DialogAwardItemController : DialogController
         {
             Prefs.Instance.SetInt("selected_theme", bean.id);
 
-            Prefs.Instance.SetInt("unseen_new_theme_count", Prefs.Instance.GetInt("unseen_new_theme_count") - 1);
+            Prefs.Instance.SetInt("unseen_new_theme_count", System.Math.Max(0, Prefs.Instance.GetInt("unseen_new_theme_count") - 1));
             Notification.Publisher.Instance.Publish("unseen_theme_change", null);
             GameTheme.instance.ChangeConfig(ThemeConfigType.MainTheme, string.Concat(bean.id));
             AppUtils.Upload101WithTab("solitaire_theme_use", string.Empty, (int)bean.tab);

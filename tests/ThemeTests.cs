@@ -1,5 +1,6 @@
 // Themes, the theme store, coins and rewards: one test a job through scene Main, then the rules they rest on.
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
@@ -133,7 +134,9 @@ public class ThemeTests {
     public void AWinAtAWinnableCountAwardsItsBackdropAfterTheNextDealAndUseAppliesIt() {
         using (Launcher player = new Launcher()) {
             player.Host["abtest"]["winnable_backdrops"] = "1,5,9";
-            Session run = player.Launch(true, string.Join("\n", WinAndDraw("Card2")), "dump DialogAwardItem(Clone)",
+            // The picker shows the backdrops during the deal: the award's Use then finds the count at zero.
+            Session run = player.Launch(true, string.Join("\n", WinAndDraw("Card2")).Replace("ButtonNewGame\n",
+                "ButtonNewGame\nclick ButtonThemes\nclick TabBackdrop\nclick DialogPickTheme(Clone)/Close\n"), "dump DialogAwardItem(Clone)",
                 "click DialogAwardItem(Clone)/PanelUse/ButtonUse", "wait 1", "dump Backdrop");
             Assert.Contains("solitaire_background_unlock obj= entrance=2 tab=1", run.Text);
             Assert.DoesNotContain("DialogAwardItem", run.Text.Substring(0, run.Text.IndexOf("> click ButtonNewGame")));
@@ -142,6 +145,7 @@ public class ThemeTests {
             Assert.Contains("Image (0.00, 0.00) texture=desk", award);
             Assert.Contains("ButtonCancel", award);
             Assert.Contains("Backdrop (0.00, 0.00) sprite=forest", run.After("dump Backdrop"));
+            Assert.Contains("\"unseen_new_backdrop_count\": 0,", File.ReadAllText(Path.Combine(player.Data, "playerprefs.json")));
         }
     }
 
