@@ -20,12 +20,10 @@ public sealed class Launcher : IDisposable {
     public readonly Dictionary<string, string> Variables = new Dictionary<string, string>();
 
     /// <summary>
-    /// What the host stand-in answers (host.json, or the file SOLITAIRE_HOST_JSON names); a test may change it
-    /// before a launch. Each launch gets a copy whose store file server listens on a loopback port that was
+    /// What the host stand-in answers (stubs/Android/host.json); a test may change it before a launch. Each launch gets a copy whose store file server listens on a loopback port that was
     /// free, so players run side by side.
     /// </summary>
-    public readonly JsonNode Host = JsonNode.Parse(File.ReadAllText(Environment.GetEnvironmentVariable("SOLITAIRE_HOST_JSON")
-        ?? Path.Combine(Root, "stubs", "Android", "host.json")));
+    public readonly JsonNode Host = JsonNode.Parse(File.ReadAllText(Path.Combine(Root, "stubs", "Android", "host.json")));
 
     public Launcher() {
         TcpListener free = new TcpListener(IPAddress.Loopback, 0);
