@@ -11,8 +11,8 @@ public class CaptureScreenShot : MonoBehaviour {
 	private const string FOLDER = "ScreenShots";
 	 
 	/// <summary>
-	/// Styles are built in Awake because GUIStyle("button") and GUIStyle("textField") copy from the
-	/// active GUI skin.
+	/// Styles are built at the first OnGUI because GUIStyle("button") and GUIStyle("textField") copy
+	/// from the active GUI skin, which exists only inside OnGUI.
 	/// </summary>
 	private GUIStyle buttonStyle;
 	private GUIStyle LabelStyle;
@@ -20,7 +20,7 @@ public class CaptureScreenShot : MonoBehaviour {
 	private string filename = string.Empty;
 	private bool takingShot;
 
-	private void Awake(){
+	private void InitStyles(){
 		buttonStyle = new GUIStyle("button")
 		                           {fontSize = FONT_SIZE, padding = new RectOffset(20,20,20,20)};
 		LabelStyle = new GUIStyle() {fontSize = FONT_SIZE};
@@ -28,6 +28,9 @@ public class CaptureScreenShot : MonoBehaviour {
 	}
 
 	private void OnGUI(){
+		if (buttonStyle == null) {
+			InitStyles();
+		}
 		// The controls are not drawn while a shot is pending, which keeps them out of the captured
 		// frame.
 		if (!takingShot) {
@@ -47,9 +50,10 @@ public class CaptureScreenShot : MonoBehaviour {
 		// Wait till the last possible moment before screen rendering to hide the UI
 		yield return null;
 		
-		// FOLDER is relative, so it resolves against the process working directory.
-		if(!Directory.Exists(FOLDER)){
-			Directory.CreateDirectory(FOLDER);
+		// The capture resolves FOLDER under the persistent data path, so the folder is made there.
+		string folder = Path.Combine(Application.persistentDataPath, FOLDER);
+		if(!Directory.Exists(folder)){
+			Directory.CreateDirectory(folder);
 		}
 		Application.CaptureScreenshot(Path.Combine(FOLDER, filename));
 		

@@ -74,6 +74,8 @@ public class CardModel : ICloneable {
 		set
 		{
 			curSuit = value;
+			// The suit lives in the stored value, which keeps its rank and face.
+			mCardValue = (frontIsShown ? 1 : -1) * (cardNumber * 4 + (int)value + 1);
 		}
 	}
 

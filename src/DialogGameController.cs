@@ -379,8 +379,8 @@ public class DialogGameController : DialogController
 
     private void OnClickCloseAd()
     {
-        // The setter already calls UpdateHeader, so this second call shrinks the frame again.
-        headerType = DialogGameController.HEADER_TYPE_NO_AD;
+        // The field is set directly, so the frame shrinks once, in this UpdateHeader call.
+        mHeaderType = DialogGameController.HEADER_TYPE_NO_AD;
         UpdateHeader();
     }
 

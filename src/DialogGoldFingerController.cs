@@ -11,8 +11,8 @@ public class DialogGoldFingerController : DialogController
   private static bool _allowGoldFinger;
 
   /// <summary>
-  /// Read once from the Android BuildConfig and then cached. Any SystemException, such as the class
-  /// being absent outside Android, gives false.
+  /// Read once from the Android BuildConfig and then cached. Any exception, such as the class being
+  /// absent outside Android, gives false.
   /// </summary>
   public static bool allowGoldFinger
   {
@@ -26,7 +26,7 @@ public class DialogGoldFingerController : DialogController
           _allowGoldFinger = FORCE_ENABLE_GOLDEN_FINGER_FOR_EVEN_VERSION.GetStatic<bool>("FORCE_ENABLE_GOLDEN_FINGER_FOR_EVEN_VERSION");
           print("FORCE_ENABLE_GOLDEN_FINGER_FOR_EVEN_VERSION = " + FORCE_ENABLE_GOLDEN_FINGER_FOR_EVEN_VERSION.GetStatic<bool>("FORCE_ENABLE_GOLDEN_FINGER_FOR_EVEN_VERSION"));
         }
-        catch (SystemException e)
+        catch (Exception e)
         {
           _allowGoldFinger = false;
           print(e.Message);
@@ -61,10 +61,11 @@ public class DialogGoldFingerController : DialogController
         game.OneKeyWin();
         break;
       case "addcoin":
-        if (parts.Length > 1)
+        int coins;
+        // A value that is not a number adds nothing.
+        if (parts.Length > 1 && int.TryParse(parts[1], out coins))
         {
-          // int.Parse throws on a value that is not a number.
-          ResourceController.GetInstance().GainCoins(int.Parse(parts[1]), 1);
+          ResourceController.GetInstance().GainCoins(coins, 1);
         }
         break;
       case "deadend":

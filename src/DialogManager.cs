@@ -232,7 +232,9 @@ public class DialogManager : MonoBehaviour
   {
     if (_dialogList.Count > 0)
     {
-      if (_dialogList[_dialogList.Count - 1].isFullScreen)
+      // Only a full-screen dialog that finished showing on top hides the layers; one inserted beneath a
+      // top-priority dialog leaves them as they are.
+      if (_dialogList[_dialogList.Count - 1] == dialog && dialog.isFullScreen)
       {
         for (int i = _dialogList.Count - 1; i >= 0; --i)
         {

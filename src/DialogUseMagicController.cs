@@ -93,17 +93,21 @@ public class DialogUseMagicController : DialogController {
     }
 
     /// <summary>
-    /// Handles both buttons: video types start a rewarded video, the rest use a wild card at once.
+    /// Handles both buttons: video types start a rewarded video, the rest use a wild card or refill at once.
     /// </summary>
     public void OnClickButtonOK() {
 
-        // HintWatchVideoAndUseRefill is not in this list, so OK on that type uses a wild card
-        // rather than playing a video.
-        if (type == Type.UserClickVideoUsable || type == Type.HintWatchVideoAndUseMagicStick || type == Type.WingBoxWatchVideoAndGetMagicStick) {
+        // The refill types refill the stockpile (entrance 2, as in DialogUseRefillController)
+        // instead of using a wild card.
+        if (type == Type.UserClickVideoUsable || type == Type.HintWatchVideoAndUseMagicStick || type == Type.WingBoxWatchVideoAndGetMagicStick || type == Type.HintWatchVideoAndUseRefill) {
             AdManager.GetInstance().AddRewardedVideoListener(this.OnRewardedVideoCallback);
             AdManager.GetInstance().ShowRewardedVideo(
-                    type == Type.WingBoxWatchVideoAndGetMagicStick ? 4 : 1
+                    type == Type.WingBoxWatchVideoAndGetMagicStick ? 4 : type == Type.HintWatchVideoAndUseRefill ? 2 : 1
             );
+        }
+        else if (type == Type.HintUseRefill) {
+            this.game.UseRefill();
+            this.Dismiss();
         }
         else {
             this.game.UseMagicStick2();
@@ -127,6 +131,9 @@ public class DialogUseMagicController : DialogController {
             }
 
             this.game.GainMagicStick(true);
+        }
+        else if (type == Type.HintWatchVideoAndUseRefill) {
+            this.game.UseRefill();
         }
         else {
 

@@ -231,7 +231,8 @@ public class DrawRewardCard : MonoBehaviour {
         drawCardFadingCount = 0;
         int i = 0;
         foreach (RewardCardController card in rewardCards) {
-            if (card != selectedCard) {
+            // Cards picked in an earlier round keep their reward and stay out.
+            if (!card.selected) {
                 this.drawCardFadingCount++;
                 // Cards hidden by the fade-out are reactivated before fading back in.
                 card.gameObject.SetActive(true);

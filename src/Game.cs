@@ -86,6 +86,7 @@ public class Game : MonoBehaviour {
     private int pendingMagicStickCount = 0;
     
     private Vector2 mInitOffsetWingBox;
+    private Vector2 mInitOffsetMinWingBox;
 
     public static Game GetInstance() {
         return sInstance;
@@ -118,9 +119,10 @@ public class Game : MonoBehaviour {
         buttonAutoCollect.gameObject.SetActive(false);
         buttonSkipCelebrate.gameObject.SetActive(false);
 
-        // The initial wing box offset is captured so each ShowWingBox can restart the fly-across
+        // The initial wing box offsets are captured so each ShowWingBox can restart the fly-across
         // from the same place.
         mInitOffsetWingBox = wingBox.GetComponent<RectTransform>().offsetMax;
+        mInitOffsetMinWingBox = wingBox.GetComponent<RectTransform>().offsetMin;
         
         this.ResetMoveCount();
         this.ResetTimer();
@@ -136,6 +138,7 @@ public class Game : MonoBehaviour {
 
     void OnDestroy() {
         Prefs.Instance.RemoveOnValueChangeListener("auto_hint", this.OnAutoHintChange);
+        Activity.onReadyEvent -= this.OnActivityReady;
     }
 
     bool isLastGameDead = false;    
@@ -1297,7 +1300,8 @@ public class Game : MonoBehaviour {
         wingBox.SetActive(true);
         wingBox.transform.Find("Button").gameObject.SetActive(true);
         RectTransform rt = wingBox.GetComponent<RectTransform>();
-        rt.offsetMax = rt.offsetMin = mInitOffsetWingBox;
+        rt.offsetMax = mInitOffsetWingBox;
+        rt.offsetMin = mInitOffsetMinWingBox;
         wingBox.GetComponent<Animator>().Play("MoveAcrossScreen",-1,0);
     }
     

@@ -476,9 +476,10 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             if (etype == DialogController.EventType.AnimateDismissStart
                 || etype == DialogController.EventType.AnimateShowFinish)
             {
-                // The layer is decided by whether any other full-screen dialog is still open, not
-                // by the one raising the event.
-                bool hasFullScreenDialog = null != DialogManager.Instance.dialogs.Find(d => dialog != d && d.isFullScreen);
+                // A full-screen dialog that has shown hides the view; one that is dismissing does so
+                // only while another full-screen dialog stays open.
+                bool hasFullScreenDialog = etype == DialogController.EventType.AnimateShowFinish
+                    || null != DialogManager.Instance.dialogs.Find(d => dialog != d && d.isFullScreen);
                 int newLayer = hasFullScreenDialog ? LayerMask.NameToLayer("Invisible") : LayerMask.NameToLayer("Default");
 
                 // 设置 layer
@@ -599,7 +600,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         string[] cols = { "Deck", "Foundation", "Tableau" };
         return new ColumnPosition(
             (ContainerType)Array.IndexOf(cols, obj.transform.parent.name),
-            int.Parse(obj.name.Substring(obj.name.Length - 1, 1))
+            int.Parse(obj.name.Substring("cardbase".Length))
         );
     }
 
@@ -1320,7 +1321,11 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         FireEvent(EventType.DrawCardBegin, new DrawData(drawCount));
         DrawBackToLeft(drawCount, isReversed: false, animDoneCallback: () =>
         {
-            FlipDeckFirstCard();
+            // An empty waste brings no card back: there is no stock top to turn, nor a draw to record.
+            if (drawCount > 0)
+            {
+                FlipDeckFirstCard();
+            }
 
             mIsRunningAnimate = false;
 
@@ -1351,7 +1356,10 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         FireEvent(EventType.DrawCardBegin, new DrawData(drawCount));
         DrawBackToLeft(drawCount, isReversed: false, animDoneCallback: () =>
         {
-            FlipDeckFirstCard();
+            if (drawCount > 0)
+            {
+                FlipDeckFirstCard();
+            }
 
             mIsRunningAnimate = false;
             FireEvent(EventType.DrawCardEnd, new DrawData(drawCount));
@@ -2501,6 +2509,12 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                 moveToAction.Run();
             }
         }
+
+        // With no card to move no action calls back, so the callback runs at once.
+        if (drawObjList.Count == 0 && animDoneCallback != null)
+        {
+            animDoneCallback();
+        }
     }
 
     void DrawBackToLeft(int drawCount, bool isReversed = false, System.Action animDoneCallback = null)
@@ -2572,6 +2586,12 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             ActionRunSequence back = new ActionRunSequence(this, new ActionRun[] { bestWait, new ActionRunSpawn(this, new ActionRun[] { up , flip}) });
             back.doneCallback = doneCallback;
             back.Run();
+        }
+
+        // An empty waste has no card to move, so the callback runs at once.
+        if (cardnum == 0 && animDoneCallback != null)
+        {
+            animDoneCallback();
         }
     }
 
@@ -2894,8 +2914,8 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         {
             if (i != position.col)
             {
-                if (mCards[(int)ContainerType.TABLEAU][i].Count != 0
-                    && IsCardMovable(mCards[(int)ContainerType.TABLEAU][i][0].id))
+                if (targetContainer[i].Count != 0
+                    && IsCardMovable(targetContainer[i][0].id))
                 {
                     CardPosition toPosition = new CardPosition(targetContainerType, i, 0);
                     MoveResultCode moveResult = TestMove(position, toPosition, maxCardCount);
@@ -3777,7 +3797,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             hintWild.Add(glow);
         }
         yield return new WaitForSeconds(1.6f);
-        if (hintWild[0] != null)
+        if (hintWild.Count > 0 && hintWild[hintWild.Count - 1] != null)
         {
             DestroyCardGlow();
         }

@@ -19,6 +19,11 @@ public class NativeView : MonoBehaviour {
                     cA,
                     vmId,
                     nativeAD);
+            up.Dispose();
+            cA.Dispose();
+            if (nativeAD != null) {
+                nativeAD.Dispose();
+            }
         }
 #endif
 
@@ -72,8 +77,9 @@ public class NativeView : MonoBehaviour {
 
     void OnDestroy() {
 #if UNITY_ANDROID
-        if (Application.platform == RuntimePlatform.Android) {
+        if (Application.platform == RuntimePlatform.Android && bridgeToNative != null) {
             bridgeToNative.Call("destroyByUnity");
+            bridgeToNative.Dispose();
         }
 #endif
     }

@@ -216,9 +216,8 @@ public class ThemeStore : MonoBehaviour {
 
 		// 刷新主界面，如果在大厅
 		if (type != ThemeConfigType.Undefined) {
-			// Calling a delegate whose subscribers were all removed would throw, because the
-			// dictionary entry then holds null.
-			if (refreshCallbackDic.ContainsKey(type)) {
+			// The entry holds null once all its subscribers were removed, and is then skipped.
+			if (refreshCallbackDic.ContainsKey(type) && refreshCallbackDic[type] != null) {
 				refreshCallbackDic [type] ();
 			}
 		}

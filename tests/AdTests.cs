@@ -198,17 +198,17 @@ public class AdTests {
                 "click WingBox/Button", "wait 1", "click DialogUseMagic(Clone)/Video", "wait 1", "click ButtonMagicStick", "wait 1",
                 "click DialogUseMagic(Clone)/Cancel", "wait 1", NewGame, "click ButtonDraw", "wait 120", "wait 6");
             Assert.DoesNotContain("WingBox", run.After("wait 119"));
-            Assert.Contains("+ UI/WingBox/Button (-4.60, 4.60) sprite=wing_box [button]", run.After("wait 1", 2));
+            Assert.Contains("+ UI/WingBox/Button (-5.40, 4.00) sprite=wing_box [button]", run.After("wait 1", 2));
             Assert.Contains("\"WATCH A SHORT VIDEO TO GET A FREE WILD CARD.\"", run.After("click WingBox/Button"));
             string video = run.After("click DialogUseMagic(Clone)/Video");
             Assert.Equal(1, Count(video, @"\[host\] rewarded video played"));
             Assert.Contains("video_trigger_show obj= tab=0 entrance=4", video);
-            Assert.Contains("- UI/WingBox (-4.60, 4.60)", video);
+            Assert.Contains("- UI/WingBox (-5.40, 4.00)", video);
             Assert.Contains("DialogUseMagic(Clone)/Count (0.00, 0.00) \"2\"", run.After("click ButtonMagicStick"));
 
-            Assert.Contains("+ UI/WingBox (-4.60, 4.60)", run.After("wait 120"));
+            Assert.Contains("+ UI/WingBox (-5.40, 4.00)", run.After("wait 120"));
             string crossed = run.After("wait 6", 1);
-            Assert.Contains("- UI/WingBox (-4.60, 4.60)", crossed);
+            Assert.Contains("- UI/WingBox (-5.40, 4.00)", crossed);
             Assert.Contains("solitaire_flybox_show", crossed);
         }
     }

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 public class JobTests {
-    const string ThreeRuns = "{\"ints\":{\"game_mode\":3}}";
+    internal const string ThreeRuns = "{\"ints\":{\"game_mode\":3}}";
 
     [Fact]
     public void LaunchDealsPresetZeroAndGivesTheDailyRewardOnceADay() {

@@ -40,6 +40,29 @@ public class RuleTests {
     }
 
     [Fact]
+    public void ARefillOrARecycleOfAnEmptyWasteLeavesThePlayGoingOn() {
+        using (Launcher player = new Launcher()) {
+            // Preset deal 0 cleared but for KS, with the stock and the waste empty.
+            Session run = player.Launch(true, Play.TakeReward, Play.Moves(Play.ToLastStockCard + " 9S-4S 5S-8D 7S-6D 4D-9C 3S-10S"),
+                "click ButtonRefill", "wait 1", "click DialogUseRefill(Clone)/Ok", "wait 4", "tap sprite:KS", "wait 3");
+            Assert.Contains("- Board/PokerCard(Clone) (0.00, 6.40) sprite=KS", run.After("wait 3", -1));
+        }
+        using (Launcher player = new Launcher()) {
+            // The first three-run deal (preset 3) with one recycle used and the stock and the waste emptied.
+            player.SavePrefs(JobTests.ThreeRuns);
+            Session run = player.Launch(false, Play.TakeReward, Play.Moves("KC KS 2C-JH 6D-7H 8H-5C 7D-6S 7S-6H D 10D-3C D 8D-5S D D D "
+                + "QS-AS JC-2H D D D D 9D-4D 8C-5D JD-2S 3S-10S D QC-AD D D D 2D-JS D D D D AH-QH D D 5H-8S 7C-6C 4H-9S 10C-3H 4C-9H 9C-4S"),
+                "click ButtonDraw", "wait 1", "dump RecyclesLeft", "click ButtonUndo", "wait 1", "dump RecyclesLeft",
+                "click ButtonUndo", "wait 2", "dump Board");
+            Assert.Contains("\"0\"", run.After("dump RecyclesLeft"));
+            Assert.Contains("\"1\"", run.After("dump RecyclesLeft", 1));
+            // The second undo takes back the last pair: the recycle recorded no draw.
+            Assert.Contains("PokerCard(Clone) (-0.75, 3.55) sprite=9C", run.After("dump Board", -1));
+            Assert.Contains("PokerCard(Clone) (-0.85, -1.80) sprite=4S", run.After("dump Board", -1));
+        }
+    }
+
+    [Fact]
     public void SkippingTheCelebrationBeforeTheLastRowBonusFinishesTheGameOnce() {
         using (Launcher player = new Launcher()) {
             // Moves() leaves 2 s after the last pair: the top row's clear bonus (2.4 s) is still pending.

@@ -71,11 +71,14 @@ namespace UnityEngine {
 
         /// <summary>
         /// The stand-in draws nothing, so the capture is a blank PNG of the screen's size; a relative name is
-        /// under persistentDataPath, as on Android.
+        /// under persistentDataPath, as on Android, whose folder must exist.
         /// </summary>
         public static void CaptureScreenshot(string filename) {
             string path = Path.Combine(persistentDataPath, filename);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            if (!Directory.Exists(Path.GetDirectoryName(path))) {
+                Debug.LogError("Failed to store screen shot (" + path + ")");
+                return;
+            }
             File.WriteAllBytes(path, ImageConversion.BlankPng(Screen.width, Screen.height));
             Debug.Log("Application.CaptureScreenshot wrote " + path);
         }
