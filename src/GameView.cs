@@ -140,7 +140,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         {
             // A dead end needs an empty stock; GenerateHints is lazy, so only the first hint is
             // computed.
-            if (mCards[0][0].Count != 0) return false;
+            if (mCards[(int)ContainerType.DECK][0].Count != 0) return false;
             return !GenerateHints().GetEnumerator().MoveNext();
         }
     }
@@ -152,7 +152,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         {
             if (tableau[i].Count != 0)
             {
-                int des = mCards[2][i][0].id;
+                int des = mCards[(int)ContainerType.TABLEAU][i][0].id;
                 if (IsCardMovable(des))
                 {
                     CardPosition pos = new CardPosition(ContainerType.TABLEAU, i, 0);
@@ -191,9 +191,9 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
     {
         for (int i = 0; i < 10; ++i)
         {
-            for (int j = 0, jmax = mCards[2][i].Count; j < jmax; ++j)
+            for (int j = 0, jmax = mCards[(int)ContainerType.TABLEAU][i].Count; j < jmax; ++j)
             {
-                int cardId = mCards[2][i][j].id;
+                int cardId = mCards[(int)ContainerType.TABLEAU][i][j].id;
                 if (IsCardMovable(cardId))
                 {
                     CardPosition cardPosition = new CardPosition(ContainerType.TABLEAU, i, j);
@@ -213,9 +213,9 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         {
             if (i != position.col)
             {
-                for (int j = 0, jmax = mCards[2][i].Count; j < jmax; ++j)
+                for (int j = 0, jmax = mCards[(int)ContainerType.TABLEAU][i].Count; j < jmax; ++j)
                 {
-                    int cardId = mCards[2][i][j].id;
+                    int cardId = mCards[(int)ContainerType.TABLEAU][i][j].id;
 
                     if (IsCardMovable(cardId))
                     {
@@ -255,8 +255,8 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         }
         // Useless when the card uncovered at the source equals the one already under the target in
         // number and colour.
-        CardModel cardfrom = mCards[2][fromPosition.col][fromPosition.row - 1];
-        CardModel cardto = mCards[2][toPosition.col][toPosition.row];
+        CardModel cardfrom = mCards[(int)ContainerType.TABLEAU][fromPosition.col][fromPosition.row - 1];
+        CardModel cardto = mCards[(int)ContainerType.TABLEAU][toPosition.col][toPosition.row];
         if (cardfrom.frontIsShown == false)
         {
             return false;
@@ -1206,7 +1206,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
     {
         // Drawing is disabled only when the stock is empty and no recycles are left; refill is
         // offered once per game via the preference flag.
-        if (mCards[0][0].Count == 0
+        if (mCards[(int)ContainerType.DECK][0].Count == 0
             && drawCardsCount == 0)
         {
             game.buttonDraw.interactable = false;
@@ -1374,7 +1374,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         for (int i = 0; i < 10; i++)
         {
             // Checks the bottom card of each of the first 10 columns.
-            var position = new CardPosition(ContainerType.TABLEAU, i, mCards[2][i].Count - 1);
+            var position = new CardPosition(ContainerType.TABLEAU, i, mCards[(int)ContainerType.TABLEAU][i].Count - 1);
             if (Collectable(position))
             {
                 CollectingCards(position);
