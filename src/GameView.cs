@@ -152,8 +152,8 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         {
             if (tableau[i].Count != 0)
             {
-                int des = mCards[(int)ContainerType.TABLEAU][i][0].id;
-                if (IsCardMovable(des))
+                int cardId = mCards[(int)ContainerType.TABLEAU][i][0].id;
+                if (IsCardMovable(cardId))
                 {
                     CardPosition pos = new CardPosition(ContainerType.TABLEAU, i, 0);
                     Operation op = TryGenerateEliminateOperation(pos);
@@ -175,8 +175,8 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             {
                 for (int j = deck[i].Count - 1; j >= 0; --j)
                 {
-                    CardPosition a = new CardPosition(ContainerType.DECK, i, j);
-                    MoveResultCode mrc = TestMove(position, a);
+                    CardPosition deckPosition = new CardPosition(ContainerType.DECK, i, j);
+                    MoveResultCode mrc = TestMove(position, deckPosition);
                     if (mrc == MoveResultCode.OkMove)
                     {
                         return true;
@@ -610,15 +610,15 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         mCards = new List<CardModel>[3][];
         for (int i = 0; i < 3; i++)
         {
-            var childList = data[(ContainerType)i];
-            mCards[i] = new List<CardModel>[childList.Length];
-            for (int j = 0; j < childList.Length; j++)
+            var columns = data[(ContainerType)i];
+            mCards[i] = new List<CardModel>[columns.Length];
+            for (int j = 0; j < columns.Length; j++)
             {
-                var list = childList[j];
+                var column = columns[j];
                 mCards[i][j] = new List<CardModel>();
-                for (int k = 0; k < list.Count; k++)
+                for (int k = 0; k < column.Count; k++)
                 {
-                    mCards[i][j].Add(list[k].Clone() as CardModel);
+                    mCards[i][j].Add(column[k].Clone() as CardModel);
                 }
             }
         }
@@ -789,9 +789,9 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             // Row i (0-based) of the pyramid starts at column i*(i+1)/2 and holds i+1 cards; e.g.
             // i=3 covers cols 6..9. Rows are dealt bottom first so the lower rows land last on
             // top.
-            int start1 = i * (i + 1) / 2;
-            int end = start1 + i;
-            for (int j = end; j >= start1; j--)
+            int firstCol = i * (i + 1) / 2;
+            int lastCol = firstCol + i;
+            for (int j = lastCol; j >= firstCol; j--)
             {
                 var p = new CardPosition(ContainerType.TABLEAU, j, 0);
                 GameObject obj = GetGameObjectWithCardId(tableau[j][0].id);
@@ -915,8 +915,8 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
     {
         CardPosition position = GetCardPositionById(cardId);
         CardModel cardModel = this[position];
-        bool fontIsShown = mCards[(int)position.containerType][position.col][position.row].frontIsShown;
-        if (!fontIsShown)
+        bool frontIsShown = mCards[(int)position.containerType][position.col][position.row].frontIsShown;
+        if (!frontIsShown)
         {
             return false;
         }
@@ -1617,10 +1617,10 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         frame.transform.parent = mHintObjects[0].transform;
 
         // 临时修改数据模型，用于计算目标位置
-        List<CardModel> to = this[new ColumnPosition(moveData.fromPosition)];
-        List<CardModel> from = this[new ColumnPosition(moveData.toPosition)];
-        from.AddRange(cardsToMove);
-        to.RemoveRange(to.Count - cardsToMove.Count, cardsToMove.Count);
+        List<CardModel> fromColumn = this[new ColumnPosition(moveData.fromPosition)];
+        List<CardModel> toColumn = this[new ColumnPosition(moveData.toPosition)];
+        toColumn.AddRange(cardsToMove);
+        fromColumn.RemoveRange(fromColumn.Count - cardsToMove.Count, cardsToMove.Count);
         TakeUpCards(mHintObjects);
 
         // animate
@@ -1647,8 +1647,8 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         mRunningHintAnimate.Run();
 
         // 恢复数据模型
-        to.AddRange(cardsToMove);
-        from.RemoveRange(from.Count - cardsToMove.Count, cardsToMove.Count);
+        fromColumn.AddRange(cardsToMove);
+        toColumn.RemoveRange(toColumn.Count - cardsToMove.Count, cardsToMove.Count);
     }
 
     /// <summary>
@@ -1869,8 +1869,8 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             // begins.
             if (fromPosition != toPosition)
             {
-                int originId = this[toPosition].id;
-                if (!IsCardMovable(originId))
+                int targetId = this[toPosition].id;
+                if (!IsCardMovable(targetId))
                 {
                     return MoveResultCode.ErrorNotMovable;
                 }
