@@ -533,8 +533,6 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
 
     public Vector3 GetCardTargetWorldPosition(CardPosition position)
     {
-        List<CardModel>[] cardContainer = this[position.containerType];
-
         switch (position.containerType)
         {
             case ContainerType.DECK:
@@ -914,7 +912,6 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
     bool IsCardMovable(int cardId)
     {
         CardPosition position = GetCardPositionById(cardId);
-        CardModel cardModel = this[position];
         bool frontIsShown = mCards[(int)position.containerType][position.col][position.row].frontIsShown;
         if (!frontIsShown)
         {
@@ -1140,8 +1137,6 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         }
         else
         {
-            int touchCardCnt = mTouchingCards.Count;
-
             GameObject overlappedObj = FindNearestOverlappedObjBelow(sender);
 
             if (null != overlappedObj)
@@ -1886,7 +1881,6 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             List<CardModel> fromCards = RetrieveCardList(fromPosition, maxCardCount);
             List<CardModel> toCards = this[new ColumnPosition(toPosition)];
 
-            int fromCardsCount = fromCards.Count;
             if (toCards.Count == 0)
             {
                 return MoveResultCode.ErrorCardToEmpty;
@@ -1981,7 +1975,6 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
     public void CollectingCards(CardPosition startPosition)
     {
         int col = startPosition.col;
-        var collectObjList = mCards[(int)startPosition.containerType][col];
 
         print(collectingPos);
         Collecting(col, collectingPos);
@@ -1996,7 +1989,6 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             collectingPos,
             mCards[(int)ContainerType.FOUNDATION][collectingPos].Count);
         mHistoryOperations.Push(new Operation(Operation.Type.COLLECT, new MoveData(pos, dest)));
-        int num = collectObjList.Count;
     }
 
     GameObject FindNearestOverlappedObjBelow(GameObject card)
