@@ -2444,23 +2444,21 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
 
     void Draw(int drawCount, bool isReversed = false, System.Action animDoneCallback = null)
     {
-        int num = drawCount;
-
-        var _gameplayObjs = this.GetGameObjectListFromPos(new CardPosition(ContainerType.DECK, 0, 0));
+        var stockObjs = this.GetGameObjectListFromPos(new CardPosition(ContainerType.DECK, 0, 0));
 
         /// 获得待抽取的卡片
-        List<GameObject> drawObjList = _gameplayObjs.GetRange(_gameplayObjs.Count - num, num);
+        List<GameObject> drawObjList = stockObjs.GetRange(stockObjs.Count - drawCount, drawCount);
 
         /// 游戏模型
         List<CardModel> deck0Card = mCards[(int)ContainerType.DECK][0];
         List<CardModel> deck1Card = mCards[(int)ContainerType.DECK][1];
 
         /// 将卡片从 Deck[0] 转移到 Deck[1]
-        List<CardModel> drawables = deck0Card.GetRange(deck0Card.Count - num, num);
+        List<CardModel> drawables = deck0Card.GetRange(deck0Card.Count - drawCount, drawCount);
         deck1Card.AddRange(drawables);
         // Reversing reorders the whole waste pile, not only the newly drawn cards.
         if (isReversed) deck1Card.Reverse();
-        deck0Card.RemoveRange(deck0Card.Count - num, num);
+        deck0Card.RemoveRange(deck0Card.Count - drawCount, drawCount);
 
         int cardCount = drawObjList.Count;
 
@@ -2519,11 +2517,10 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
 
     void DrawBackToLeft(int drawCount, bool isReversed = false, System.Action animDoneCallback = null)
     {
-        int num = drawCount;
-        var _gameplayObjs = this.GetGameObjectListFromPos(new CardPosition(ContainerType.DECK, 1, 0));
+        var wasteObjs = this.GetGameObjectListFromPos(new CardPosition(ContainerType.DECK, 1, 0));
 
         /// 获得待抽取的卡片
-        List<GameObject> drawObjList = _gameplayObjs.GetRange(0, _gameplayObjs.Count);
+        List<GameObject> drawObjList = wasteObjs.GetRange(0, wasteObjs.Count);
 
         /// 游戏模型
         List<CardModel> deck1Card = mCards[(int)ContainerType.DECK][1];
@@ -2599,20 +2596,20 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
     {
         // Undoing a draw always returns exactly one card, whatever drawCount says.
         int cardCount = 1;
-        int num = 1;
-        var _gameplayObjs = this.GetGameObjectListFromPos(new CardPosition(ContainerType.DECK, 1, 0));
+        int returnCount = 1;
+        var wasteObjs = this.GetGameObjectListFromPos(new CardPosition(ContainerType.DECK, 1, 0));
 
         /// 获得待抽取的卡片
-        List<GameObject> drawObjList = _gameplayObjs.GetRange(_gameplayObjs.Count - num, num);
+        List<GameObject> drawObjList = wasteObjs.GetRange(wasteObjs.Count - returnCount, returnCount);
 
         /// 游戏模型
         List<CardModel> deck1Card = mCards[(int)ContainerType.DECK][1];
         List<CardModel> deck0Card = mCards[(int)ContainerType.DECK][0];
 
         /// 将卡片从 Deck[1] 转移回 Deck[0]
-        List<CardModel> drawables = deck1Card.GetRange(deck1Card.Count - num, num);
+        List<CardModel> drawables = deck1Card.GetRange(deck1Card.Count - returnCount, returnCount);
         deck0Card.AddRange(drawables);
-        deck1Card.RemoveRange(deck1Card.Count - num, num);
+        deck1Card.RemoveRange(deck1Card.Count - returnCount, returnCount);
 
         TakeUpCards(drawObjList);
 
@@ -2650,22 +2647,22 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
 
     void Collecting(int cCol, int collPos, System.Action animDoneCallback = null)
     {
-        int num = 13; // 一组完整的牌的张数
+        int fullSetCount = 13; // 一组完整的牌的张数
         mIsRunningAnimate = true;
 
-        var _gameplayObjs = this.GetGameObjectListFromPos(new CardPosition(ContainerType.TABLEAU, cCol, 0));
+        var columnObjs = this.GetGameObjectListFromPos(new CardPosition(ContainerType.TABLEAU, cCol, 0));
 
         /// 获得待抽取的卡片
-        List<GameObject> drawObjList = _gameplayObjs.GetRange(_gameplayObjs.Count - num, num);
+        List<GameObject> drawObjList = columnObjs.GetRange(columnObjs.Count - fullSetCount, fullSetCount);
 
         /// 游戏模型
-        List<CardModel> cCard = mCards[(int)ContainerType.TABLEAU][cCol];
-        List<CardModel> cColl = mCards[(int)ContainerType.FOUNDATION][collPos];
+        List<CardModel> tableauCards = mCards[(int)ContainerType.TABLEAU][cCol];
+        List<CardModel> foundationCards = mCards[(int)ContainerType.FOUNDATION][collPos];
 
         /// 将卡片从 Tableau 转移到 Foundation
-        List<CardModel> drawables = cCard.GetRange(cCard.Count - num, num);
-        cColl.AddRange(drawables);
-        cCard.RemoveRange(cCard.Count - num, num);
+        List<CardModel> drawables = tableauCards.GetRange(tableauCards.Count - fullSetCount, fullSetCount);
+        foundationCards.AddRange(drawables);
+        tableauCards.RemoveRange(tableauCards.Count - fullSetCount, fullSetCount);
 
         int cardCount = drawObjList.Count;
 
@@ -2689,18 +2686,18 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                 takeUpCollectCards();
                 mIsRunningAnimate = false;
 
-                var deck = mCards[(int)ContainerType.TABLEAU][cCol];
-                int deckSize = deck.Count;
+                var column = mCards[(int)ContainerType.TABLEAU][cCol];
+                int columnSize = column.Count;
 
-                if (deckSize >= 1)
+                if (columnSize >= 1)
                 {
-                    if (deck[deckSize - 1].frontIsShown)
+                    if (column[columnSize - 1].frontIsShown)
                     {
                         collectAndReveal = false;
                     }
                     else
                     {
-                        CardPosition pos = new CardPosition(ContainerType.TABLEAU, cCol, deckSize - 1);
+                        CardPosition pos = new CardPosition(ContainerType.TABLEAU, cCol, columnSize - 1);
                         Flip(pos);
                         collectAndReveal = true;
                     }
@@ -3845,7 +3842,6 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
     {
         this.game.continuousCount++;
 
-        int num = twoCards ? 2 : 1;
         int cardIdA = mCards[(int)cardA.containerType][cardA.col][cardA.row].id;
         GameObject cardObjA = this.GetGameObjectWithCardId(cardIdA);
         int cardIdB = mCards[(int)cardB.containerType][cardB.col][cardB.row].id;
@@ -3990,7 +3986,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         // world positions above still read cardA and cardB from the model.
         List<CardModel> col1 = this[cardA.containerType][cardA.col];
         col1.RemoveRange(cardA.row, 1);
-        if (num == 2)
+        if (twoCards)
         {
             List<CardModel> col2 = this[cardB.containerType][cardB.col];
             // When both cards share a column, removing cardA first shifts indices, so cardB is
