@@ -2254,7 +2254,6 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         {
             for (int j = 0; j < tableau[i].Count; j++)
             {
-                int cardId = mCards[2][i][j].id;
                 if (!tableau[i][j].frontIsShown)
                 {
                     var pos = new CardPosition(ContainerType.TABLEAU, i, j);
@@ -2353,12 +2352,11 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         Vector3 stickPos = GameObject.Find(objPath).transform.position;
         stickPos = new Vector3(stickPos.x, stickPos.y, -5);
 
-        GameObject objPos = this.GetGameObjectWithCardId(this[cheatTargetPosition].id);
+        GameObject cardObj = this.GetGameObjectWithCardId(this[cheatTargetPosition].id);
 
-        Vector3 p2 = new Vector3(mLeftHand ? -1.8f : 1.8f, -0.25f);
-        Vector3 p3 = GetHitPoint(cheatOriginPosition, objPos);
+        Vector3 hitPoint = GetHitPoint(cheatOriginPosition, cardObj);
         GameObject trail = UnityEngine.Object.Instantiate<GameObject>(Resources.Load<GameObject>("Prefabs/Effects/Trail"), stickPos, new Quaternion());
-        ActionRunMoveTo moveTrail = new ActionRunMoveTo(this, trail.transform, p3, 1.0f);
+        ActionRunMoveTo moveTrail = new ActionRunMoveTo(this, trail.transform, hitPoint, 1.0f);
         moveTrail.interpolator = Mathfx.Hermite;
 
         ActionRunCallFunc stopTrailAction = new ActionRunCallFunc(this, delegate
@@ -2367,13 +2365,13 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             trail.GetComponent<ParticleSystem>().Stop();
         });
 
-        ActionRun flip = objPos.GetComponent<CardController>().CreateFlipAction(false, 0.25f);
+        ActionRun flip = cardObj.GetComponent<CardController>().CreateFlipAction(false, 0.25f);
 
         Vector3 dest = GetCardTargetWorldPosition(cheatTargetPosition);
-        float delay = Vector3.Distance(objPos.transform.position, dest) / kMoveMagicStickCardsSpeed;
-        ActionRunMoveTo moveToAction = new ActionRunMoveTo(this, objPos.transform, dest, delay);
+        float delay = Vector3.Distance(cardObj.transform.position, dest) / kMoveMagicStickCardsSpeed;
+        ActionRunMoveTo moveToAction = new ActionRunMoveTo(this, cardObj.transform, dest, delay);
         var cardList = new List<GameObject>();
-        cardList.Add(objPos);
+        cardList.Add(cardObj);
         moveToAction.startCallback = delegate(ActionRun a)
         {
             TakeUpCards(cardList);
@@ -2384,7 +2382,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         };
 
         ActionRun seq;
-        if (objPos.GetComponent<CardController>().frontShown)
+        if (cardObj.GetComponent<CardController>().frontShown)
         {
             seq = new ActionRunSequence(this, new ActionRun[] { moveTrail, moveToAction });
         }
@@ -3179,11 +3177,11 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                 // h, s order.
                 int presuit = (j - 1) * 4;
                 int mycard = presuit + i;
-                GameObject o1 = this.GetGameObjectWithCardId(mycard);
+                GameObject cardObj = this.GetGameObjectWithCardId(mycard);
                 string path = suits[i] + j.ToString();
 
-                shoupai.transform.Find(path).GetComponent<SpriteRenderer>().sprite = o1.GetComponent<CardController>().frontSprite;
-                shoupai.transform.Find(path).transform.localScale = o1.GetComponent<CardController>().transform.localScale;
+                shoupai.transform.Find(path).GetComponent<SpriteRenderer>().sprite = cardObj.GetComponent<CardController>().frontSprite;
+                shoupai.transform.Find(path).transform.localScale = cardObj.GetComponent<CardController>().transform.localScale;
             }
         }
         shoupai.transform.Find("KB").GetComponent<SpriteRenderer>().sprite = this.GetGameObjectWithCardId(1).GetComponent<CardController>().backSprite;
@@ -3455,8 +3453,8 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                 for (int k = 0; k < cardsByContainerType[j].Count; ++k)
                 {
                     int cardId = cardsByContainerType[j][k].id;
-                    CardPosition c = GetCardPositionById(cardId);
-                    Vector3 pos = GetCardTargetWorldPosition(c);
+                    CardPosition cardPos = GetCardPositionById(cardId);
+                    Vector3 pos = GetCardTargetWorldPosition(cardPos);
 
                     GameObject obj = GetGameObjectWithCardId(cardId);
                     obj.transform.position = pos;
