@@ -3608,14 +3608,14 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
 
         for (int i = 0; i < 10; i++) /// 共10列
         {
-            int num = mCards[2][i].Count;
-            if (num == 0)
+            int cardCount = mCards[2][i].Count;
+            if (cardCount == 0)
             {
                 continue;
             }
             int movableNums = movableNumsOfCol[i];
-            int tableauCardValue = mCards[2][i][num - 1].cardNumber;
-            int tableauCardSuitColor = (int)mCards[2][i][num - 1].suitColor;
+            int tableauCardValue = mCards[2][i][cardCount - 1].cardNumber;
+            int tableauCardSuitColor = (int)mCards[2][i][cardCount - 1].suitColor;
             if (tableauCardValue == 0)  /// A不能动
             {
                 continue;
@@ -3641,7 +3641,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                 if (sameColorOperation && costSz < cost)
                 {
                     sourcePosition = new CardPosition(ContainerType.TABLEAU, cardPosition.col, cardPosition.row);
-                    destPosition = new CardPosition(ContainerType.TABLEAU, i, num);
+                    destPosition = new CardPosition(ContainerType.TABLEAU, i, cardCount);
                     if (sourcePosition.row == 0)
                     {
                         ophint = Operation.Type.CONCAT;
@@ -3659,7 +3659,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                 if (!sameColorOperation && costSz > cost)
                 {
                     sourcePosition = new CardPosition(ContainerType.TABLEAU, cardPosition.col, cardPosition.row);
-                    destPosition = new CardPosition(ContainerType.TABLEAU, i, num);
+                    destPosition = new CardPosition(ContainerType.TABLEAU, i, cardCount);
                     if (sourcePosition.row == 0)
                     {
                         ophint = Operation.Type.CONCAT;
@@ -3705,7 +3705,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
 
         int firstColBlock = -1;
         int maxNum = 0;
-        int num2 = -1;
+        int longestCol = -1;
         for (int i = 0; i < 10; i++)
         {
             if (movableNumsOfCol[i] == 0)
@@ -3720,21 +3720,21 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             if (movableNumsOfCol[i] > maxNum)  // 找到最长的一个列
             {
                 maxNum = movableNumsOfCol[i];
-                num2 = i;
+                longestCol = i;
             }
         }
 
         if (firstColBlock != -1 && maxNum != 0)
         {
-            CardPosition p1 = new CardPosition(ContainerType.TABLEAU, firstColBlock, 0);
+            CardPosition toPosition = new CardPosition(ContainerType.TABLEAU, firstColBlock, 0);
             // Index of the first movable card in the longest column; 0 means the whole column is
             // movable and there is nothing to uncover.
-            int num3 = mCards[2][num2].Count - movableNumsOfCol[num2];  // 这一列最末尾牌的index
-            if (num3 != 0)
+            int firstMovableRow = mCards[2][longestCol].Count - movableNumsOfCol[longestCol];  // 这一列最末尾牌的index
+            if (firstMovableRow != 0)
             {
-                CardPosition p2 = new CardPosition(ContainerType.TABLEAU, num2, num3);
-                Operation.Type ph = mCards[2][num2][num3 - 1].frontIsShown ? Operation.Type.CONCAT : Operation.Type.CONCAT_REVEAL;
-                operation = new Operation(ph, new MoveData(p2, p1));
+                CardPosition fromPosition = new CardPosition(ContainerType.TABLEAU, longestCol, firstMovableRow);
+                Operation.Type hintType = mCards[2][longestCol][firstMovableRow - 1].frontIsShown ? Operation.Type.CONCAT : Operation.Type.CONCAT_REVEAL;
+                operation = new Operation(hintType, new MoveData(fromPosition, toPosition));
                 if (operation != null)
                 {
                     hintOperation = operation;
