@@ -2267,10 +2267,10 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                         {
                             // The two nested searches differ only in their filter: first face-down
                             // cards, then covered ones. The lowest card number wins.
-                            int originLastCardsuitColor = (int)mCards[2][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suitColor;
-                            int targetLastCardsuitColor = (int)mCards[2][((MoveData)operation.data).toPosition.col][targetRow].suitColor;
-                            int originLastCardsuits = (int)mCards[2][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suit;
-                            int targetLastCardsuits = (int)mCards[2][((MoveData)operation.data).toPosition.col][targetRow].suit;
+                            int originLastCardsuitColor = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suitColor;
+                            int targetLastCardsuitColor = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).toPosition.col][targetRow].suitColor;
+                            int originLastCardsuits = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suit;
+                            int targetLastCardsuits = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).toPosition.col][targetRow].suit;
                             if (curGameMode == GameMode.THREE_RUNS && originLastCardsuitColor != targetLastCardsuitColor)
                             {
                                 continue;
@@ -2295,7 +2295,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             {
                 for (int j = 0; j < tableau[i].Count; j++)
                 {
-                    int cardId = mCards[2][i][j].id;
+                    int cardId = mCards[(int)ContainerType.TABLEAU][i][j].id;
                     if (!IsCardMovable(cardId))
                     {
                         var pos = new CardPosition(ContainerType.TABLEAU, i, j);
@@ -2305,10 +2305,10 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                             int targetRow = ((MoveData)operation.data).toPosition.row - 1;
                             if (targetRow >= 0)
                             {
-                                int originLastCardsuitColor = (int)mCards[2][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suitColor;
-                                int targetLastCardsuitColor = (int)mCards[2][((MoveData)operation.data).toPosition.col][targetRow].suitColor;
-                                int originLastCardsuits = (int)mCards[2][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suit;
-                                int targetLastCardsuits = (int)mCards[2][((MoveData)operation.data).toPosition.col][targetRow].suit;
+                                int originLastCardsuitColor = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suitColor;
+                                int targetLastCardsuitColor = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).toPosition.col][targetRow].suitColor;
+                                int originLastCardsuits = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suit;
+                                int targetLastCardsuits = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).toPosition.col][targetRow].suit;
                                 if (curGameMode == GameMode.THREE_RUNS && originLastCardsuitColor != targetLastCardsuitColor)
                                 {
                                     continue;
@@ -2988,7 +2988,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         print("test if is continue");
         int row = position.row;
         int col = position.col;
-        var cards = mCards[2][col];
+        var cards = mCards[(int)ContainerType.TABLEAU][col];
         int endCardsCount = cards.Count;
         for (int i = row; i < endCardsCount - 1; ++i)
         {
@@ -3061,8 +3061,8 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             {
                 continue;
             }
-            if (mCards[2][i].Count != 0
-                && IsCardMovable(mCards[2][i][0].id))
+            if (mCards[(int)ContainerType.TABLEAU][i].Count != 0
+                && IsCardMovable(mCards[(int)ContainerType.TABLEAU][i][0].id))
             {
                 CardPosition t = new CardPosition(ContainerType.TABLEAU, i, 0);
                 MoveResultCode moveResult = TestMove(position, t);
@@ -3074,7 +3074,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         }
         for (int i = deck.Length - 1; i >= 0; --i)
         {
-            int cardCount = mCards[0][i].Count;
+            int cardCount = mCards[(int)ContainerType.DECK][i].Count;
             if (cardCount != 0)
             {
                 if (position.containerType == ContainerType.DECK && cardCount - 1 == position.row && i == position.col)
@@ -3100,9 +3100,9 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
 
         for (int col = tableau.Length - 1; col >= 0; --col)
         {
-            if (mCards[2][col].Count != 0
-                && IsCardMovable(mCards[2][col][0].id)
-                && mCards[2][col][0].cardNumber == (int)CardModel.CardNumber.NUM_K)
+            if (mCards[(int)ContainerType.TABLEAU][col].Count != 0
+                && IsCardMovable(mCards[(int)ContainerType.TABLEAU][col][0].id)
+                && mCards[(int)ContainerType.TABLEAU][col][0].cardNumber == (int)CardModel.CardNumber.NUM_K)
             {
                 CardPosition position = new CardPosition(ContainerType.TABLEAU, col, 0);
                 Operation operation = new Operation(Operation.Type.ELIMINATE, new MoveData(position, position));
@@ -3111,9 +3111,9 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         }
         for (int i = deck.Length - 1; i >= 0; --i)
         {
-            int cardCount = mCards[0][i].Count;
+            int cardCount = mCards[(int)ContainerType.DECK][i].Count;
             if (cardCount != 0
-                && mCards[0][i][cardCount - 1].cardNumber == (int)CardModel.CardNumber.NUM_K)
+                && mCards[(int)ContainerType.DECK][i][cardCount - 1].cardNumber == (int)CardModel.CardNumber.NUM_K)
             {
                 CardPosition position = new CardPosition(ContainerType.DECK, i, cardCount - 1);
                 Operation operation = new Operation(Operation.Type.ELIMINATE, new MoveData(position, position));
@@ -3122,8 +3122,8 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         }
         for (int col = tableau.Length - 1; col >= 0; --col)
         {
-            if (mCards[2][col].Count != 0
-                && IsCardMovable(mCards[2][col][0].id))
+            if (mCards[(int)ContainerType.TABLEAU][col].Count != 0
+                && IsCardMovable(mCards[(int)ContainerType.TABLEAU][col][0].id))
             {
                 CardPosition position = new CardPosition(ContainerType.TABLEAU, col, 0);
                 Operation operation = TryGenerateEliminateOperation(position);
@@ -3134,7 +3134,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             }
         }
         // A draw hint is offered while the stock has cards or a recycle is left.
-        if (mCards[0][0].Count != 0
+        if (mCards[(int)ContainerType.DECK][0].Count != 0
             || drawCardsCount != 0)
         {
             Operation operation = new Operation(
@@ -3495,9 +3495,9 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
     {
         for (int i = 0; i < 10; ++i)
         {
-            for (int j = 0, jmax = mCards[2][i].Count; j < jmax; ++j)
+            for (int j = 0, jmax = mCards[(int)ContainerType.TABLEAU][i].Count; j < jmax; ++j)
             {
-                var card = mCards[2][i][j];
+                var card = mCards[(int)ContainerType.TABLEAU][i][j];
                 if (IsCardMovable(card.id))
                 {
                     CardPosition pos = new CardPosition(ContainerType.TABLEAU, i, j);
@@ -3527,14 +3527,14 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
     {
         for (int i = 0; i < 10; ++i)
         {
-            int count = mCards[2][i].Count;
+            int count = mCards[(int)ContainerType.TABLEAU][i].Count;
             if (count == 0)
             {
                 movableNumsOfCol.Add(count);
             }
-            for (int j = 0, jmax = mCards[2][i].Count; j < jmax; ++j)
+            for (int j = 0, jmax = mCards[(int)ContainerType.TABLEAU][i].Count; j < jmax; ++j)
             {
-                var card = mCards[2][i][j];
+                var card = mCards[(int)ContainerType.TABLEAU][i][j];
                 if (IsCardMovable(card.id))
                 {
                     int moveNums = jmax - j;
@@ -3608,14 +3608,14 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
 
         for (int i = 0; i < 10; i++) /// 共10列
         {
-            int cardCount = mCards[2][i].Count;
+            int cardCount = mCards[(int)ContainerType.TABLEAU][i].Count;
             if (cardCount == 0)
             {
                 continue;
             }
             int movableNums = movableNumsOfCol[i];
-            int tableauCardValue = mCards[2][i][cardCount - 1].cardNumber;
-            int tableauCardSuitColor = (int)mCards[2][i][cardCount - 1].suitColor;
+            int tableauCardValue = mCards[(int)ContainerType.TABLEAU][i][cardCount - 1].cardNumber;
+            int tableauCardSuitColor = (int)mCards[(int)ContainerType.TABLEAU][i][cardCount - 1].suitColor;
             if (tableauCardValue == 0)  /// A不能动
             {
                 continue;
@@ -3646,7 +3646,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                     {
                         ophint = Operation.Type.CONCAT;
                     }
-                    else if (mCards[2][sourcePosition.col][sourcePosition.row - 1].frontIsShown)
+                    else if (mCards[(int)ContainerType.TABLEAU][sourcePosition.col][sourcePosition.row - 1].frontIsShown)
                     {
                         ophint = Operation.Type.CONCAT;
                     }
@@ -3664,7 +3664,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                     {
                         ophint = Operation.Type.CONCAT;
                     }
-                    else if (mCards[2][sourcePosition.col][sourcePosition.row - 1].frontIsShown)
+                    else if (mCards[(int)ContainerType.TABLEAU][sourcePosition.col][sourcePosition.row - 1].frontIsShown)
                     {
                         ophint = Operation.Type.CONCAT;
                     }
@@ -3680,16 +3680,16 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         // it is not suggested.
         if (ophint == Operation.Type.CONCAT && sourcePosition.row > 0 && destPosition.row > 0)
         {
-            int sourceCardValue = mCards[2][sourcePosition.col][sourcePosition.row - 1].cardNumber;
-            int destinationCardValue = mCards[2][destPosition.col][destPosition.row - 1].cardNumber;
+            int sourceCardValue = mCards[(int)ContainerType.TABLEAU][sourcePosition.col][sourcePosition.row - 1].cardNumber;
+            int destinationCardValue = mCards[(int)ContainerType.TABLEAU][destPosition.col][destPosition.row - 1].cardNumber;
             if (sourceCardValue == destinationCardValue)
             {
-                if (mCards[2][sourcePosition.col][sourcePosition.row - 1].suitColor == mCards[2][sourcePosition.col][sourcePosition.row].suitColor
-                    && mCards[2][destPosition.col][destPosition.row - 1].suitColor != mCards[2][sourcePosition.col][sourcePosition.row].suitColor)
+                if (mCards[(int)ContainerType.TABLEAU][sourcePosition.col][sourcePosition.row - 1].suitColor == mCards[(int)ContainerType.TABLEAU][sourcePosition.col][sourcePosition.row].suitColor
+                    && mCards[(int)ContainerType.TABLEAU][destPosition.col][destPosition.row - 1].suitColor != mCards[(int)ContainerType.TABLEAU][sourcePosition.col][sourcePosition.row].suitColor)
                 {
                     costSz = 1994;
                 }
-                if (mCards[2][sourcePosition.col][sourcePosition.row - 1].suitColor == mCards[2][destPosition.col][destPosition.row - 1].suitColor)
+                if (mCards[(int)ContainerType.TABLEAU][sourcePosition.col][sourcePosition.row - 1].suitColor == mCards[(int)ContainerType.TABLEAU][destPosition.col][destPosition.row - 1].suitColor)
                 {
                     costSz = 1994;
                 }
@@ -3713,7 +3713,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                 firstColBlock = i;
             }
             // A column whose whole length is movable has already been traced and is skipped.
-            if (movableNumsOfCol[i] == mCards[2][i].Count)  // 通过判断 “第i列可移动到别的列的卡片张数”和“这张牌实际到牌基的卡片数量” 两个条件来判断这行牌是不是遍历过的，什么情况用K推动的话这俩数字是一样的，不用找了
+            if (movableNumsOfCol[i] == mCards[(int)ContainerType.TABLEAU][i].Count)  // 通过判断 “第i列可移动到别的列的卡片张数”和“这张牌实际到牌基的卡片数量” 两个条件来判断这行牌是不是遍历过的，什么情况用K推动的话这俩数字是一样的，不用找了
             {
                 continue;
             }
@@ -3729,11 +3729,11 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             CardPosition toPosition = new CardPosition(ContainerType.TABLEAU, firstColBlock, 0);
             // Index of the first movable card in the longest column; 0 means the whole column is
             // movable and there is nothing to uncover.
-            int firstMovableRow = mCards[2][longestCol].Count - movableNumsOfCol[longestCol];  // 这一列最末尾牌的index
+            int firstMovableRow = mCards[(int)ContainerType.TABLEAU][longestCol].Count - movableNumsOfCol[longestCol];  // 这一列最末尾牌的index
             if (firstMovableRow != 0)
             {
                 CardPosition fromPosition = new CardPosition(ContainerType.TABLEAU, longestCol, firstMovableRow);
-                Operation.Type hintType = mCards[2][longestCol][firstMovableRow - 1].frontIsShown ? Operation.Type.CONCAT : Operation.Type.CONCAT_REVEAL;
+                Operation.Type hintType = mCards[(int)ContainerType.TABLEAU][longestCol][firstMovableRow - 1].frontIsShown ? Operation.Type.CONCAT : Operation.Type.CONCAT_REVEAL;
                 operation = new Operation(hintType, new MoveData(fromPosition, toPosition));
                 if (operation != null)
                 {
@@ -3743,11 +3743,11 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             }
         }
 
-        if (mCards[0][0].Count != 0)
+        if (mCards[(int)ContainerType.DECK][0].Count != 0)
         {
             operation = new Operation(
                 Operation.Type.DRAW,
-                new DrawData(Math.Min(maxDrawCount, mCards[0][0].Count)));
+                new DrawData(Math.Min(maxDrawCount, mCards[(int)ContainerType.DECK][0].Count)));
             hintOperation = operation;
             return;
         }
@@ -3762,12 +3762,12 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         // 28 pyramid columns; only their row 0 exists.
         for (int j = 0; j < 28; j++)
         {
-            if (mCards[2][j].Count == 0)
+            if (mCards[(int)ContainerType.TABLEAU][j].Count == 0)
             {
                 continue;
             }
-            GameObject cardObj = GetGameObjectWithCardId(mCards[2][j][0].id);
-            if (IsCardMovable(mCards[2][j][0].id))
+            GameObject cardObj = GetGameObjectWithCardId(mCards[(int)ContainerType.TABLEAU][j][0].id);
+            if (IsCardMovable(mCards[(int)ContainerType.TABLEAU][j][0].id))
             {
                 cardObj.GetComponent<CardController>().interatable = true;
                 glowList.Add(cardObj);
@@ -3824,11 +3824,11 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
     {
         for (int j = 0; j < 28; j++)
         {
-            if (mCards[2][j].Count == 0)
+            if (mCards[(int)ContainerType.TABLEAU][j].Count == 0)
             {
                 continue;
             }
-            GameObject cardObj = GetGameObjectWithCardId(mCards[2][j][0].id);
+            GameObject cardObj = GetGameObjectWithCardId(mCards[(int)ContainerType.TABLEAU][j][0].id);
             cardObj.GetComponent<CardController>().interatable = true;
         }
         DestroyCardGlow();
