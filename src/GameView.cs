@@ -2246,7 +2246,6 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         {
             for (int j = 0; j < tableau[i].Count; j++)
             {
-                int cardId = mCards[2][i][j].id;
                 if (!tableau[i][j].frontIsShown)
                 {
                     var pos = new CardPosition(ContainerType.TABLEAU, i, j);
@@ -2260,10 +2259,10 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                         {
                             // The two nested searches differ only in their filter: first face-down
                             // cards, then covered ones. The lowest card number wins.
-                            int originLastCardsuitColor = (int)mCards[2][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suitColor;
-                            int targetLastCardsuitColor = (int)mCards[2][((MoveData)operation.data).toPosition.col][targetRow].suitColor;
-                            int originLastCardsuits = (int)mCards[2][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suit;
-                            int targetLastCardsuits = (int)mCards[2][((MoveData)operation.data).toPosition.col][targetRow].suit;
+                            int originLastCardsuitColor = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suitColor;
+                            int targetLastCardsuitColor = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).toPosition.col][targetRow].suitColor;
+                            int originLastCardsuits = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suit;
+                            int targetLastCardsuits = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).toPosition.col][targetRow].suit;
                             if (curGameMode == GameMode.THREE_RUNS && originLastCardsuitColor != targetLastCardsuitColor)
                             {
                                 continue;
@@ -2288,7 +2287,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             {
                 for (int j = 0; j < tableau[i].Count; j++)
                 {
-                    int cardId = mCards[2][i][j].id;
+                    int cardId = mCards[(int)ContainerType.TABLEAU][i][j].id;
                     if (!IsCardMovable(cardId))
                     {
                         var pos = new CardPosition(ContainerType.TABLEAU, i, j);
@@ -2298,10 +2297,10 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                             int targetRow = ((MoveData)operation.data).toPosition.row - 1;
                             if (targetRow >= 0)
                             {
-                                int originLastCardsuitColor = (int)mCards[2][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suitColor;
-                                int targetLastCardsuitColor = (int)mCards[2][((MoveData)operation.data).toPosition.col][targetRow].suitColor;
-                                int originLastCardsuits = (int)mCards[2][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suit;
-                                int targetLastCardsuits = (int)mCards[2][((MoveData)operation.data).toPosition.col][targetRow].suit;
+                                int originLastCardsuitColor = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suitColor;
+                                int targetLastCardsuitColor = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).toPosition.col][targetRow].suitColor;
+                                int originLastCardsuits = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suit;
+                                int targetLastCardsuits = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).toPosition.col][targetRow].suit;
                                 if (curGameMode == GameMode.THREE_RUNS && originLastCardsuitColor != targetLastCardsuitColor)
                                 {
                                     continue;
@@ -2345,12 +2344,11 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         Vector3 stickPos = GameObject.Find(objPath).transform.position;
         stickPos = new Vector3(stickPos.x, stickPos.y, -5);
 
-        GameObject objPos = this.GetGameObjectWithCardId(this[cheatTargetPosition].id);
+        GameObject cardObj = this.GetGameObjectWithCardId(this[cheatTargetPosition].id);
 
-        Vector3 p2 = new Vector3(mLeftHand ? -1.8f : 1.8f, -0.25f);
-        Vector3 p3 = GetHitPoint(cheatOriginPosition, objPos);
+        Vector3 hitPoint = GetHitPoint(cheatOriginPosition, cardObj);
         GameObject trail = UnityEngine.Object.Instantiate<GameObject>(Resources.Load<GameObject>("Prefabs/Effects/Trail"), stickPos, new Quaternion());
-        ActionRunMoveTo moveTrail = new ActionRunMoveTo(this, trail.transform, p3, 1.0f);
+        ActionRunMoveTo moveTrail = new ActionRunMoveTo(this, trail.transform, hitPoint, 1.0f);
         moveTrail.interpolator = Mathfx.Hermite;
 
         ActionRunCallFunc stopTrailAction = new ActionRunCallFunc(this, delegate
@@ -2359,13 +2357,13 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             trail.GetComponent<ParticleSystem>().Stop();
         });
 
-        ActionRun flip = objPos.GetComponent<CardController>().CreateFlipAction(false, 0.25f);
+        ActionRun flip = cardObj.GetComponent<CardController>().CreateFlipAction(false, 0.25f);
 
         Vector3 dest = GetCardTargetWorldPosition(cheatTargetPosition);
-        float delay = Vector3.Distance(objPos.transform.position, dest) / kMoveMagicStickCardsSpeed;
-        ActionRunMoveTo moveToAction = new ActionRunMoveTo(this, objPos.transform, dest, delay);
+        float delay = Vector3.Distance(cardObj.transform.position, dest) / kMoveMagicStickCardsSpeed;
+        ActionRunMoveTo moveToAction = new ActionRunMoveTo(this, cardObj.transform, dest, delay);
         var cardList = new List<GameObject>();
-        cardList.Add(objPos);
+        cardList.Add(cardObj);
         moveToAction.startCallback = delegate(ActionRun a)
         {
             TakeUpCards(cardList);
@@ -2376,7 +2374,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         };
 
         ActionRun seq;
-        if (objPos.GetComponent<CardController>().frontShown)
+        if (cardObj.GetComponent<CardController>().frontShown)
         {
             seq = new ActionRunSequence(this, new ActionRun[] { moveTrail, moveToAction });
         }
@@ -2436,23 +2434,21 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
 
     void Draw(int drawCount, bool isReversed = false, System.Action animDoneCallback = null)
     {
-        int num = drawCount;
-
-        var _gameplayObjs = this.GetGameObjectListFromPos(new CardPosition(ContainerType.DECK, 0, 0));
+        var stockObjs = this.GetGameObjectListFromPos(new CardPosition(ContainerType.DECK, 0, 0));
 
         /// 获得待抽取的卡片
-        List<GameObject> drawObjList = _gameplayObjs.GetRange(_gameplayObjs.Count - num, num);
+        List<GameObject> drawObjList = stockObjs.GetRange(stockObjs.Count - drawCount, drawCount);
 
         /// 游戏模型
         List<CardModel> deck0Card = mCards[(int)ContainerType.DECK][0];
         List<CardModel> deck1Card = mCards[(int)ContainerType.DECK][1];
 
         /// 将卡片从 Deck[0] 转移到 Deck[1]
-        List<CardModel> drawables = deck0Card.GetRange(deck0Card.Count - num, num);
+        List<CardModel> drawables = deck0Card.GetRange(deck0Card.Count - drawCount, drawCount);
         deck1Card.AddRange(drawables);
         // Reversing reorders the whole waste pile, not only the newly drawn cards.
         if (isReversed) deck1Card.Reverse();
-        deck0Card.RemoveRange(deck0Card.Count - num, num);
+        deck0Card.RemoveRange(deck0Card.Count - drawCount, drawCount);
 
         int cardCount = drawObjList.Count;
 
@@ -2511,11 +2507,10 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
 
     void DrawBackToLeft(int drawCount, bool isReversed = false, System.Action animDoneCallback = null)
     {
-        int num = drawCount;
-        var _gameplayObjs = this.GetGameObjectListFromPos(new CardPosition(ContainerType.DECK, 1, 0));
+        var wasteObjs = this.GetGameObjectListFromPos(new CardPosition(ContainerType.DECK, 1, 0));
 
         /// 获得待抽取的卡片
-        List<GameObject> drawObjList = _gameplayObjs.GetRange(0, _gameplayObjs.Count);
+        List<GameObject> drawObjList = wasteObjs.GetRange(0, wasteObjs.Count);
 
         /// 游戏模型
         List<CardModel> deck1Card = mCards[(int)ContainerType.DECK][1];
@@ -2591,20 +2586,20 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
     {
         // Undoing a draw always returns exactly one card, whatever drawCount says.
         int cardCount = 1;
-        int num = 1;
-        var _gameplayObjs = this.GetGameObjectListFromPos(new CardPosition(ContainerType.DECK, 1, 0));
+        int returnCount = 1;
+        var wasteObjs = this.GetGameObjectListFromPos(new CardPosition(ContainerType.DECK, 1, 0));
 
         /// 获得待抽取的卡片
-        List<GameObject> drawObjList = _gameplayObjs.GetRange(_gameplayObjs.Count - num, num);
+        List<GameObject> drawObjList = wasteObjs.GetRange(wasteObjs.Count - returnCount, returnCount);
 
         /// 游戏模型
         List<CardModel> deck1Card = mCards[(int)ContainerType.DECK][1];
         List<CardModel> deck0Card = mCards[(int)ContainerType.DECK][0];
 
         /// 将卡片从 Deck[1] 转移回 Deck[0]
-        List<CardModel> drawables = deck1Card.GetRange(deck1Card.Count - num, num);
+        List<CardModel> drawables = deck1Card.GetRange(deck1Card.Count - returnCount, returnCount);
         deck0Card.AddRange(drawables);
-        deck1Card.RemoveRange(deck1Card.Count - num, num);
+        deck1Card.RemoveRange(deck1Card.Count - returnCount, returnCount);
 
         TakeUpCards(drawObjList);
 
@@ -2642,22 +2637,22 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
 
     void Collecting(int cCol, int collPos, System.Action animDoneCallback = null)
     {
-        int num = 13; // 一组完整的牌的张数
+        int fullSetCount = 13; // 一组完整的牌的张数
         mIsRunningAnimate = true;
 
-        var _gameplayObjs = this.GetGameObjectListFromPos(new CardPosition(ContainerType.TABLEAU, cCol, 0));
+        var columnObjs = this.GetGameObjectListFromPos(new CardPosition(ContainerType.TABLEAU, cCol, 0));
 
         /// 获得待抽取的卡片
-        List<GameObject> drawObjList = _gameplayObjs.GetRange(_gameplayObjs.Count - num, num);
+        List<GameObject> drawObjList = columnObjs.GetRange(columnObjs.Count - fullSetCount, fullSetCount);
 
         /// 游戏模型
-        List<CardModel> cCard = mCards[(int)ContainerType.TABLEAU][cCol];
-        List<CardModel> cColl = mCards[(int)ContainerType.FOUNDATION][collPos];
+        List<CardModel> tableauCards = mCards[(int)ContainerType.TABLEAU][cCol];
+        List<CardModel> foundationCards = mCards[(int)ContainerType.FOUNDATION][collPos];
 
         /// 将卡片从 Tableau 转移到 Foundation
-        List<CardModel> drawables = cCard.GetRange(cCard.Count - num, num);
-        cColl.AddRange(drawables);
-        cCard.RemoveRange(cCard.Count - num, num);
+        List<CardModel> drawables = tableauCards.GetRange(tableauCards.Count - fullSetCount, fullSetCount);
+        foundationCards.AddRange(drawables);
+        tableauCards.RemoveRange(tableauCards.Count - fullSetCount, fullSetCount);
 
         int cardCount = drawObjList.Count;
 
@@ -2681,18 +2676,18 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                 takeUpCollectCards();
                 mIsRunningAnimate = false;
 
-                var deck = mCards[(int)ContainerType.TABLEAU][cCol];
-                int deckSize = deck.Count;
+                var column = mCards[(int)ContainerType.TABLEAU][cCol];
+                int columnSize = column.Count;
 
-                if (deckSize >= 1)
+                if (columnSize >= 1)
                 {
-                    if (deck[deckSize - 1].frontIsShown)
+                    if (column[columnSize - 1].frontIsShown)
                     {
                         collectAndReveal = false;
                     }
                     else
                     {
-                        CardPosition pos = new CardPosition(ContainerType.TABLEAU, cCol, deckSize - 1);
+                        CardPosition pos = new CardPosition(ContainerType.TABLEAU, cCol, columnSize - 1);
                         Flip(pos);
                         collectAndReveal = true;
                     }
@@ -2985,7 +2980,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         print("test if is continue");
         int row = position.row;
         int col = position.col;
-        var cards = mCards[2][col];
+        var cards = mCards[(int)ContainerType.TABLEAU][col];
         int endCardsCount = cards.Count;
         for (int i = row; i < endCardsCount - 1; ++i)
         {
@@ -3058,8 +3053,8 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             {
                 continue;
             }
-            if (mCards[2][i].Count != 0
-                && IsCardMovable(mCards[2][i][0].id))
+            if (mCards[(int)ContainerType.TABLEAU][i].Count != 0
+                && IsCardMovable(mCards[(int)ContainerType.TABLEAU][i][0].id))
             {
                 CardPosition t = new CardPosition(ContainerType.TABLEAU, i, 0);
                 MoveResultCode moveResult = TestMove(position, t);
@@ -3071,7 +3066,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         }
         for (int i = deck.Length - 1; i >= 0; --i)
         {
-            int cardCount = mCards[0][i].Count;
+            int cardCount = mCards[(int)ContainerType.DECK][i].Count;
             if (cardCount != 0)
             {
                 if (position.containerType == ContainerType.DECK && cardCount - 1 == position.row && i == position.col)
@@ -3097,9 +3092,9 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
 
         for (int col = tableau.Length - 1; col >= 0; --col)
         {
-            if (mCards[2][col].Count != 0
-                && IsCardMovable(mCards[2][col][0].id)
-                && mCards[2][col][0].cardNumber == (int)CardModel.CardNumber.NUM_K)
+            if (mCards[(int)ContainerType.TABLEAU][col].Count != 0
+                && IsCardMovable(mCards[(int)ContainerType.TABLEAU][col][0].id)
+                && mCards[(int)ContainerType.TABLEAU][col][0].cardNumber == (int)CardModel.CardNumber.NUM_K)
             {
                 CardPosition position = new CardPosition(ContainerType.TABLEAU, col, 0);
                 Operation operation = new Operation(Operation.Type.ELIMINATE, new MoveData(position, position));
@@ -3108,9 +3103,9 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         }
         for (int i = deck.Length - 1; i >= 0; --i)
         {
-            int cardCount = mCards[0][i].Count;
+            int cardCount = mCards[(int)ContainerType.DECK][i].Count;
             if (cardCount != 0
-                && mCards[0][i][cardCount - 1].cardNumber == (int)CardModel.CardNumber.NUM_K)
+                && mCards[(int)ContainerType.DECK][i][cardCount - 1].cardNumber == (int)CardModel.CardNumber.NUM_K)
             {
                 CardPosition position = new CardPosition(ContainerType.DECK, i, cardCount - 1);
                 Operation operation = new Operation(Operation.Type.ELIMINATE, new MoveData(position, position));
@@ -3119,8 +3114,8 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         }
         for (int col = tableau.Length - 1; col >= 0; --col)
         {
-            if (mCards[2][col].Count != 0
-                && IsCardMovable(mCards[2][col][0].id))
+            if (mCards[(int)ContainerType.TABLEAU][col].Count != 0
+                && IsCardMovable(mCards[(int)ContainerType.TABLEAU][col][0].id))
             {
                 CardPosition position = new CardPosition(ContainerType.TABLEAU, col, 0);
                 Operation operation = TryGenerateEliminateOperation(position);
@@ -3131,7 +3126,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             }
         }
         // A draw hint is offered while the stock has cards or a recycle is left.
-        if (mCards[0][0].Count != 0
+        if (mCards[(int)ContainerType.DECK][0].Count != 0
             || drawCardsCount != 0)
         {
             Operation operation = new Operation(
@@ -3174,11 +3169,11 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                 // h, s order.
                 int presuit = (j - 1) * 4;
                 int mycard = presuit + i;
-                GameObject o1 = this.GetGameObjectWithCardId(mycard);
+                GameObject cardObj = this.GetGameObjectWithCardId(mycard);
                 string path = suits[i] + j.ToString();
 
-                shoupai.transform.Find(path).GetComponent<SpriteRenderer>().sprite = o1.GetComponent<CardController>().frontSprite;
-                shoupai.transform.Find(path).transform.localScale = o1.GetComponent<CardController>().transform.localScale;
+                shoupai.transform.Find(path).GetComponent<SpriteRenderer>().sprite = cardObj.GetComponent<CardController>().frontSprite;
+                shoupai.transform.Find(path).transform.localScale = cardObj.GetComponent<CardController>().transform.localScale;
             }
         }
         shoupai.transform.Find("KB").GetComponent<SpriteRenderer>().sprite = this.GetGameObjectWithCardId(1).GetComponent<CardController>().backSprite;
@@ -3450,8 +3445,8 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                 for (int k = 0; k < cardsByContainerType[j].Count; ++k)
                 {
                     int cardId = cardsByContainerType[j][k].id;
-                    CardPosition c = GetCardPositionById(cardId);
-                    Vector3 pos = GetCardTargetWorldPosition(c);
+                    CardPosition cardPos = GetCardPositionById(cardId);
+                    Vector3 pos = GetCardTargetWorldPosition(cardPos);
 
                     GameObject obj = GetGameObjectWithCardId(cardId);
                     obj.transform.position = pos;
@@ -3492,9 +3487,9 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
     {
         for (int i = 0; i < 10; ++i)
         {
-            for (int j = 0, jmax = mCards[2][i].Count; j < jmax; ++j)
+            for (int j = 0, jmax = mCards[(int)ContainerType.TABLEAU][i].Count; j < jmax; ++j)
             {
-                var card = mCards[2][i][j];
+                var card = mCards[(int)ContainerType.TABLEAU][i][j];
                 if (IsCardMovable(card.id))
                 {
                     CardPosition pos = new CardPosition(ContainerType.TABLEAU, i, j);
@@ -3524,14 +3519,14 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
     {
         for (int i = 0; i < 10; ++i)
         {
-            int count = mCards[2][i].Count;
+            int count = mCards[(int)ContainerType.TABLEAU][i].Count;
             if (count == 0)
             {
                 movableNumsOfCol.Add(count);
             }
-            for (int j = 0, jmax = mCards[2][i].Count; j < jmax; ++j)
+            for (int j = 0, jmax = mCards[(int)ContainerType.TABLEAU][i].Count; j < jmax; ++j)
             {
-                var card = mCards[2][i][j];
+                var card = mCards[(int)ContainerType.TABLEAU][i][j];
                 if (IsCardMovable(card.id))
                 {
                     int moveNums = jmax - j;
@@ -3605,14 +3600,14 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
 
         for (int i = 0; i < 10; i++) /// 共10列
         {
-            int num = mCards[2][i].Count;
-            if (num == 0)
+            int cardCount = mCards[(int)ContainerType.TABLEAU][i].Count;
+            if (cardCount == 0)
             {
                 continue;
             }
             int movableNums = movableNumsOfCol[i];
-            int tableauCardValue = mCards[2][i][num - 1].cardNumber;
-            int tableauCardSuitColor = (int)mCards[2][i][num - 1].suitColor;
+            int tableauCardValue = mCards[(int)ContainerType.TABLEAU][i][cardCount - 1].cardNumber;
+            int tableauCardSuitColor = (int)mCards[(int)ContainerType.TABLEAU][i][cardCount - 1].suitColor;
             if (tableauCardValue == 0)  /// A不能动
             {
                 continue;
@@ -3638,12 +3633,12 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                 if (sameColorOperation && costSz < cost)
                 {
                     sourcePosition = new CardPosition(ContainerType.TABLEAU, cardPosition.col, cardPosition.row);
-                    destPosition = new CardPosition(ContainerType.TABLEAU, i, num);
+                    destPosition = new CardPosition(ContainerType.TABLEAU, i, cardCount);
                     if (sourcePosition.row == 0)
                     {
                         ophint = Operation.Type.CONCAT;
                     }
-                    else if (mCards[2][sourcePosition.col][sourcePosition.row - 1].frontIsShown)
+                    else if (mCards[(int)ContainerType.TABLEAU][sourcePosition.col][sourcePosition.row - 1].frontIsShown)
                     {
                         ophint = Operation.Type.CONCAT;
                     }
@@ -3656,12 +3651,12 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                 if (!sameColorOperation && costSz > cost)
                 {
                     sourcePosition = new CardPosition(ContainerType.TABLEAU, cardPosition.col, cardPosition.row);
-                    destPosition = new CardPosition(ContainerType.TABLEAU, i, num);
+                    destPosition = new CardPosition(ContainerType.TABLEAU, i, cardCount);
                     if (sourcePosition.row == 0)
                     {
                         ophint = Operation.Type.CONCAT;
                     }
-                    else if (mCards[2][sourcePosition.col][sourcePosition.row - 1].frontIsShown)
+                    else if (mCards[(int)ContainerType.TABLEAU][sourcePosition.col][sourcePosition.row - 1].frontIsShown)
                     {
                         ophint = Operation.Type.CONCAT;
                     }
@@ -3677,16 +3672,16 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         // it is not suggested.
         if (ophint == Operation.Type.CONCAT && sourcePosition.row > 0 && destPosition.row > 0)
         {
-            int sourceCardValue = mCards[2][sourcePosition.col][sourcePosition.row - 1].cardNumber;
-            int destinationCardValue = mCards[2][destPosition.col][destPosition.row - 1].cardNumber;
+            int sourceCardValue = mCards[(int)ContainerType.TABLEAU][sourcePosition.col][sourcePosition.row - 1].cardNumber;
+            int destinationCardValue = mCards[(int)ContainerType.TABLEAU][destPosition.col][destPosition.row - 1].cardNumber;
             if (sourceCardValue == destinationCardValue)
             {
-                if (mCards[2][sourcePosition.col][sourcePosition.row - 1].suitColor == mCards[2][sourcePosition.col][sourcePosition.row].suitColor
-                    && mCards[2][destPosition.col][destPosition.row - 1].suitColor != mCards[2][sourcePosition.col][sourcePosition.row].suitColor)
+                if (mCards[(int)ContainerType.TABLEAU][sourcePosition.col][sourcePosition.row - 1].suitColor == mCards[(int)ContainerType.TABLEAU][sourcePosition.col][sourcePosition.row].suitColor
+                    && mCards[(int)ContainerType.TABLEAU][destPosition.col][destPosition.row - 1].suitColor != mCards[(int)ContainerType.TABLEAU][sourcePosition.col][sourcePosition.row].suitColor)
                 {
                     costSz = 1994;
                 }
-                if (mCards[2][sourcePosition.col][sourcePosition.row - 1].suitColor == mCards[2][destPosition.col][destPosition.row - 1].suitColor)
+                if (mCards[(int)ContainerType.TABLEAU][sourcePosition.col][sourcePosition.row - 1].suitColor == mCards[(int)ContainerType.TABLEAU][destPosition.col][destPosition.row - 1].suitColor)
                 {
                     costSz = 1994;
                 }
@@ -3702,7 +3697,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
 
         int firstColBlock = -1;
         int maxNum = 0;
-        int num2 = -1;
+        int longestCol = -1;
         for (int i = 0; i < 10; i++)
         {
             if (movableNumsOfCol[i] == 0)
@@ -3710,28 +3705,28 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                 firstColBlock = i;
             }
             // A column whose whole length is movable has already been traced and is skipped.
-            if (movableNumsOfCol[i] == mCards[2][i].Count)  // 通过判断 “第i列可移动到别的列的卡片张数”和“这张牌实际到牌基的卡片数量” 两个条件来判断这行牌是不是遍历过的，什么情况用K推动的话这俩数字是一样的，不用找了
+            if (movableNumsOfCol[i] == mCards[(int)ContainerType.TABLEAU][i].Count)  // 通过判断 “第i列可移动到别的列的卡片张数”和“这张牌实际到牌基的卡片数量” 两个条件来判断这行牌是不是遍历过的，什么情况用K推动的话这俩数字是一样的，不用找了
             {
                 continue;
             }
             if (movableNumsOfCol[i] > maxNum)  // 找到最长的一个列
             {
                 maxNum = movableNumsOfCol[i];
-                num2 = i;
+                longestCol = i;
             }
         }
 
         if (firstColBlock != -1 && maxNum != 0)
         {
-            CardPosition p1 = new CardPosition(ContainerType.TABLEAU, firstColBlock, 0);
+            CardPosition toPosition = new CardPosition(ContainerType.TABLEAU, firstColBlock, 0);
             // Index of the first movable card in the longest column; 0 means the whole column is
             // movable and there is nothing to uncover.
-            int num3 = mCards[2][num2].Count - movableNumsOfCol[num2];  // 这一列最末尾牌的index
-            if (num3 != 0)
+            int firstMovableRow = mCards[(int)ContainerType.TABLEAU][longestCol].Count - movableNumsOfCol[longestCol];  // 这一列最末尾牌的index
+            if (firstMovableRow != 0)
             {
-                CardPosition p2 = new CardPosition(ContainerType.TABLEAU, num2, num3);
-                Operation.Type ph = mCards[2][num2][num3 - 1].frontIsShown ? Operation.Type.CONCAT : Operation.Type.CONCAT_REVEAL;
-                operation = new Operation(ph, new MoveData(p2, p1));
+                CardPosition fromPosition = new CardPosition(ContainerType.TABLEAU, longestCol, firstMovableRow);
+                Operation.Type hintType = mCards[(int)ContainerType.TABLEAU][longestCol][firstMovableRow - 1].frontIsShown ? Operation.Type.CONCAT : Operation.Type.CONCAT_REVEAL;
+                operation = new Operation(hintType, new MoveData(fromPosition, toPosition));
                 if (operation != null)
                 {
                     hintOperation = operation;
@@ -3740,11 +3735,11 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             }
         }
 
-        if (mCards[0][0].Count != 0)
+        if (mCards[(int)ContainerType.DECK][0].Count != 0)
         {
             operation = new Operation(
                 Operation.Type.DRAW,
-                new DrawData(Math.Min(maxDrawCount, mCards[0][0].Count)));
+                new DrawData(Math.Min(maxDrawCount, mCards[(int)ContainerType.DECK][0].Count)));
             hintOperation = operation;
             return;
         }
@@ -3759,12 +3754,12 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         // 28 pyramid columns; only their row 0 exists.
         for (int j = 0; j < 28; j++)
         {
-            if (mCards[2][j].Count == 0)
+            if (mCards[(int)ContainerType.TABLEAU][j].Count == 0)
             {
                 continue;
             }
-            GameObject cardObj = GetGameObjectWithCardId(mCards[2][j][0].id);
-            if (IsCardMovable(mCards[2][j][0].id))
+            GameObject cardObj = GetGameObjectWithCardId(mCards[(int)ContainerType.TABLEAU][j][0].id);
+            if (IsCardMovable(mCards[(int)ContainerType.TABLEAU][j][0].id))
             {
                 cardObj.GetComponent<CardController>().interatable = true;
                 glowList.Add(cardObj);
@@ -3821,11 +3816,11 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
     {
         for (int j = 0; j < 28; j++)
         {
-            if (mCards[2][j].Count == 0)
+            if (mCards[(int)ContainerType.TABLEAU][j].Count == 0)
             {
                 continue;
             }
-            GameObject cardObj = GetGameObjectWithCardId(mCards[2][j][0].id);
+            GameObject cardObj = GetGameObjectWithCardId(mCards[(int)ContainerType.TABLEAU][j][0].id);
             cardObj.GetComponent<CardController>().interatable = true;
         }
         DestroyCardGlow();
@@ -3837,7 +3832,6 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
     {
         this.game.continuousCount++;
 
-        int num = twoCards ? 2 : 1;
         int cardIdA = mCards[(int)cardA.containerType][cardA.col][cardA.row].id;
         GameObject cardObjA = this.GetGameObjectWithCardId(cardIdA);
         int cardIdB = mCards[(int)cardB.containerType][cardB.col][cardB.row].id;
@@ -3982,7 +3976,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         // world positions above still read cardA and cardB from the model.
         List<CardModel> col1 = this[cardA.containerType][cardA.col];
         col1.RemoveRange(cardA.row, 1);
-        if (num == 2)
+        if (twoCards)
         {
             List<CardModel> col2 = this[cardB.containerType][cardB.col];
             // When both cards share a column, removing cardA first shifts indices, so cardB is
