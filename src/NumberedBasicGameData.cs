@@ -20,7 +20,7 @@ public class NumberedBasicGameData : BasicGameData
         int[] allCardIds = new int[cardsCount];
 
         // Generate all available card ids
-        for (int i = 0; i < 52; ++i)
+        for (int i = 0; i < cardsCount; ++i)
         {
             allCardIds[i] = i;
         }
@@ -30,15 +30,15 @@ public class NumberedBasicGameData : BasicGameData
         Random.InitState(gameNumber);
 
         // Shuffle the card ids
-        List<CardModel>[] base0Columns = cards[0];
-        List<CardModel>[] discardedColumns = cards[2];
+        List<CardModel>[] deckColumns = cards[(int)ContainerType.DECK];
+        List<CardModel>[] tableauColumns = cards[(int)ContainerType.TABLEAU];
         // Draws without replacement: the picked id is overwritten by the last remaining one and
         // the range shrinks. 28 face-down cards go one per column of container 2, then 24 face-up
         // cards go to container 0 column 0, for 52 in total.
         for (int i = 0; i < 28; i++)
         {
             int randIndex = Random.Range(0, cardsCount);
-            discardedColumns[i].Add(new CardModel(allCardIds[randIndex], allCardIds[randIndex], false));
+            tableauColumns[i].Add(new CardModel(allCardIds[randIndex], allCardIds[randIndex], false));
             allCardIds[randIndex] = allCardIds[--cardsCount];
         }
 
@@ -46,7 +46,7 @@ public class NumberedBasicGameData : BasicGameData
         {
             int randIndex = Random.Range(0, cardsCount);
             CardModel card = new CardModel(allCardIds[randIndex], allCardIds[randIndex], true);
-            base0Columns[0].Add(card);
+            deckColumns[0].Add(card);
             allCardIds[randIndex] = allCardIds[--cardsCount];
         }
 	}
@@ -57,7 +57,7 @@ public class NumberedBasicGameData : BasicGameData
     /// </summary>
     public void PutCardsInFoundations()
     {
-        List<CardModel>[] columns = cards[1];
+        List<CardModel>[] columns = cards[(int)ContainerType.FOUNDATION];
         // put 4 aces first
         for (int suitColumn = 0; suitColumn < 4; suitColumn++)
         {

@@ -42,15 +42,15 @@ public class PresetTableauCardsGameData : BasicGameData
 		// presetIndex must be below the number of layouts (9), or this throws.
 		string boardString = presetTableu[mPresetIndex];
 
-		List<CardModel>[] base0Columns = cards[0];
-		List<CardModel>[] base1Columns = cards[2];
+		List<CardModel>[] deckColumns = cards[(int)ContainerType.DECK];
+		List<CardModel>[] tableauColumns = cards[(int)ContainerType.TABLEAU];
 		// Starting at -1 makes the first search begin at index 0.
 		int sBracket = -1;
 		int eBracket = -1;
 		
 		int cardValue;
 		bool frontShown;
-		for (int col = 0; col < base1Columns.Length; col++)
+		for (int col = 0; col < tableauColumns.Length; col++)
 		{
 			sBracket = boardString.IndexOf('[', eBracket + 1);
 			eBracket = boardString.IndexOf(']', sBracket + 1);
@@ -58,7 +58,7 @@ public class PresetTableauCardsGameData : BasicGameData
 			CardModel.FromString(boardString.Substring(sBracket + 1, eBracket - sBracket - 1), out cardValue, out frontShown);
 			// For example "+KS" gives suit 3 + rank 12 * 4 = 51, face up, stored as 52. The value
 			// is used as the id too.
-			base1Columns[col].Add(new CardModel(Mathf.Abs(cardValue), cardValue, frontShown));
+			tableauColumns[col].Add(new CardModel(Mathf.Abs(cardValue), cardValue, frontShown));
 			if (boardString[eBracket + 1] == '|')
 			{
 				eBracket++;
@@ -70,7 +70,7 @@ public class PresetTableauCardsGameData : BasicGameData
 			sBracket = boardString.IndexOf('[', eBracket + 1);
 			eBracket = boardString.IndexOf(']', sBracket + 1);
 			CardModel.FromString(boardString.Substring(sBracket + 1, eBracket - sBracket - 1), out cardValue, out frontShown);
-			base0Columns[0].Add(new CardModel(Mathf.Abs(cardValue), cardValue, frontShown));
+			deckColumns[0].Add(new CardModel(Mathf.Abs(cardValue), cardValue, frontShown));
 			// The last card ends the loop only when its ']' is the final character, so each layout
 			// must end with ']'.
 			if (eBracket >= boardString.Length - 1)
@@ -85,6 +85,6 @@ public class PresetTableauCardsGameData : BasicGameData
 
 		// Reversing leaves container 0 column 0 in the opposite order to the string: the first
 		// card written after the 28 ends up last.
-		base0Columns[0].Reverse();
+		deckColumns[0].Reverse();
 	}
 }
