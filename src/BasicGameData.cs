@@ -72,13 +72,13 @@ public abstract class BasicGameData : IBasicGameData
     {
         for (int container = 0; container < cards.Length; container++)
         {
-            List<CardModel>[] cards_ = cards[container];
-            for (int col = 0; col < cards_.Length; col++)
+            List<CardModel>[] columns = cards[container];
+            for (int col = 0; col < columns.Length; col++)
             {
-                List<CardModel> container_ = cards_[col];
-                for (int row = 0; row < container_.Count; row++)
+                List<CardModel> column = columns[col];
+                for (int row = 0; row < column.Count; row++)
                 {
-                    if (id == container_[row].id)
+                    if (id == column[row].id)
                     {
                         return new CardPosition((ContainerType)container, col, row);
                     }
