@@ -103,10 +103,10 @@ public struct ColumnPosition {
 public class HintPosition{
 	public CardPosition hintPosition;
 	public int numsOfShown;
-	public HintPosition(CardPosition pos, int num)
+	public HintPosition(CardPosition pos, int shownCount)
 	{
 		hintPosition = pos;
-		numsOfShown = num;
+		numsOfShown = shownCount;
 	}
 }
 

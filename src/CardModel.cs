@@ -134,8 +134,8 @@ public class CardModel : ICloneable {
 	{
 		char suitChar = str[str.Length - 1];
 		frontShown = str[0] == '+';
-		int numberStr = System.Array.IndexOf(CardModel.numberStrs, str.Substring(1, str.Length - 2));
-		value = System.Array.IndexOf(CardModel.suitChars, suitChar) + Mathf.Abs(numberStr) * CardModel.suitChars.Length;
+		int numberIndex = System.Array.IndexOf(CardModel.numberStrs, str.Substring(1, str.Length - 2));
+		value = System.Array.IndexOf(CardModel.suitChars, suitChar) + Mathf.Abs(numberIndex) * CardModel.suitChars.Length;
 	}
 
     public string GetName()
