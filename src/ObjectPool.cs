@@ -50,7 +50,7 @@ public class ObjectPool : MonoBehaviour {
 		// holding count or more gets nothing new.
 		for (int i=objectPool.Count; i<count; i++)
 		{
-			GameObject go = GameObject.Instantiate(Resources.Load<GameObject>(resPath), transform) as GameObject;
+			GameObject go = GameObject.Instantiate(Resources.Load<GameObject>(resPath), transform);
 			go.SetActive(false);
 			objectPool.AddLast(go);
 		}
@@ -75,7 +75,7 @@ public class ObjectPool : MonoBehaviour {
 		}
 
 		// An empty pool falls back to a fresh instance parented under the pool.
-		return GameObject.Instantiate(Resources.Load<GameObject>(resPath), transform) as GameObject;
+		return GameObject.Instantiate(Resources.Load<GameObject>(resPath), transform);
 	}
 
 	public void RecycleObject(string key, GameObject obj)
