@@ -105,7 +105,7 @@ public class Game : MonoBehaviour {
         // One-time global setup runs only for the first instance. Later instances still wire their
         // own view and UI below.
         if (sInstance == null) {
-            AppUtils.SendHostMessage(4400, 0, 0);
+            AppUtils.SendHostMessage(GameConstants.MSG_REQUEST_NEW_VERSION_CONFIG, 0, 0);
             ResourceController.GetInstance();
             LoadAllConfigs();
             sInstance = this;
@@ -558,7 +558,7 @@ public class Game : MonoBehaviour {
                 soundManager.PlayAudio(1,"concat&draw");
                 AppUtils.Upload101WithTab("solitaire_undo", string.Empty, StatCode.GetTab(this.mode));
                 AppUtils.Upload101WithTab("solitaire_bottom_click", string.Empty,4);
-                AppUtils.UACTrackEvent("solitaire_items_use",3);
+                AppUtils.UACTrackEvent(GameConstants.UAC_EVENT_ITEM_USE, GameConstants.UAC_EVENT_ITEM_USE_COUNT);
             }
         }
     }
@@ -696,7 +696,7 @@ public class Game : MonoBehaviour {
                                 // 2. The base is taken from the current game_mode pref, not from
                                 // the mode the preset was dealt in.
                                 string roundNumberStr = (((this.mLastInitGameData as PresetTableauCardsGameData).presetIndex + 1) - baseNumber).ToString();
-                                AppUtils.Upload101("solitaire_newplayer_round", gameModeProgress.ToString(), roundNumberStr, 2, true);
+                                AppUtils.Upload101("solitaire_newplayer_round", gameModeProgress.ToString(), roundNumberStr, StatCode.TAB_LOSE_PRESET_GAME, true);
                                 print("newplayer lose2");
                             } else {
                                 print("not newplayer lose2");
@@ -720,7 +720,7 @@ public class Game : MonoBehaviour {
                         this.gameView.GiveHint(null);
                         this.gameView.CountDownAutoHint();
                         soundManager.PlayAudio(1,"concat&draw");
-                        AppUtils.UACTrackEvent("solitaire_items_use",3);
+                        AppUtils.UACTrackEvent(GameConstants.UAC_EVENT_ITEM_USE, GameConstants.UAC_EVENT_ITEM_USE_COUNT);
                     }
                 }
                 
@@ -1177,11 +1177,11 @@ public class Game : MonoBehaviour {
                     // This uses the same round mapping as the dead-end report. Result code 1 marks
                     // a win and 2 marks a loss.
                     string roundNumberStr = (((this.mLastInitGameData as PresetTableauCardsGameData).presetIndex + 1) - baseNumber).ToString();
-                    AppUtils.Upload101("solitaire_newplayer_round", gameModeProgress.ToString(), roundNumberStr, 1, true);
+                    AppUtils.Upload101("solitaire_newplayer_round", gameModeProgress.ToString(), roundNumberStr, StatCode.TAB_WIN_PRESET_GAME, true);
                 }
 
                 Prefs.Instance.Save();
-                AppUtils.UACTrackEvent("solitaire_game_win",3);
+                AppUtils.UACTrackEvent(GameConstants.UAC_EVENT_WIN, GameConstants.UAC_EVENT_WIN_COUNT);
             }
             break;
             
@@ -1203,7 +1203,7 @@ public class Game : MonoBehaviour {
                     AppUtils.Upload101 ("solitaire_background_unlock", string.Empty, "2", awardThemeBeans[0].tab, true);
                 }
                 Prefs.Instance.Save();
-                AppUtils.UACTrackEvent("solitaire_game_win",3);
+                AppUtils.UACTrackEvent(GameConstants.UAC_EVENT_WIN, GameConstants.UAC_EVENT_WIN_COUNT);
             }
             break;
         }
@@ -1276,7 +1276,7 @@ public class Game : MonoBehaviour {
 
                 // For example, presetIndex 7 with game_mode 5 gives round 2.
                 string roundNumberStr = (((this.mLastInitGameData as PresetTableauCardsGameData).presetIndex + 1) - baseNumber).ToString();
-                AppUtils.Upload101("solitaire_newplayer_round", gameModeProgress.ToString(), roundNumberStr, 2, true);
+                AppUtils.Upload101("solitaire_newplayer_round", gameModeProgress.ToString(), roundNumberStr, StatCode.TAB_LOSE_PRESET_GAME, true);
 
                 print("newplayer lose");
             }
@@ -1624,7 +1624,7 @@ public class Game : MonoBehaviour {
     private void HandleMessage(string msg) {
         Message message = Message.Obtain (msg);
         switch (message.what) {
-        case 4402:
+        case GameConstants.NOTIFY_TO_UNITY_NEW_VERSION_RESPONSE_RECEIVED:
         {
             JSONNode msgObj = SimpleJSON.JSON.Parse(message.extra);
             // 检查是否有新版
@@ -1641,7 +1641,7 @@ public class Game : MonoBehaviour {
                     dialog.Dismiss();
                 };
                 dialog.rightCallback = delegate {
-                    AppUtils.SendHostMessage(4403, 0, 0, (string)msgObj["url"]);
+                    AppUtils.SendHostMessage(GameConstants.MSG_GOTO_DOWNLOAD, 0, 0, (string)msgObj["url"]);
                     dialog.Dismiss();
                 };
             } else {
