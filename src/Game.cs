@@ -155,11 +155,11 @@ public class Game : MonoBehaviour {
         this.AwardForDailyLogin();
         AdManager.GetInstance().TryShowLaunchInterstitial();
         if (Prefs.Instance.GetInt("game_mode") == 1) {
-            StartGameReturn info = this.StartNewGame(GameMode.ONE_RUN);
+            this.StartNewGame(GameMode.ONE_RUN);
         } else if (Prefs.Instance.GetInt("game_mode") == 3) {
-            StartGameReturn info = this.StartNewGame(GameMode.THREE_RUNS);
+            this.StartNewGame(GameMode.THREE_RUNS);
         } else {
-            StartGameReturn info = this.StartNewGame(GameMode.FIVE_RUNS);
+            this.StartNewGame(GameMode.FIVE_RUNS);
         }
         AppUtils.Upload101("solitaire_game_open", string.Empty, "5", StatCode.GetTab(this.mode), true);
     }
@@ -225,8 +225,7 @@ public class Game : MonoBehaviour {
         UnityEngine.Random.InitState(unixTimestamp);
         // The range is 1 to int.MaxValue - 1, because the upper bound of the int overload is
         // exclusive. Zero is never returned.
-        int gameNumber = UnityEngine.Random.Range(1, int.MaxValue);
-        return gameNumber;
+        return UnityEngine.Random.Range(1, int.MaxValue);
     }
 
     private void PushHistoryGame (BasicGameData gameData) {
@@ -454,7 +453,7 @@ public class Game : MonoBehaviour {
 
         GameView.ExtraData extraData = new GameView.ExtraData { 
             deckTraverseCount = 0, 
-            deckTraverseLimit = (int)((this.scoringMethod == ScoringMethod.STANDARD) ? -1 : ((this.mLastInitGameData.drawCount == 3) ? 3 : 1))
+            deckTraverseLimit = (this.scoringMethod == ScoringMethod.STANDARD) ? -1 : ((this.mLastInitGameData.drawCount == 3) ? 3 : 1)
         };
 
         this.LoadGame(mLastInitGameData, extraData);
@@ -467,8 +466,7 @@ public class Game : MonoBehaviour {
 
         this.mode = Mode.Normal;
 
-        StartGameReturn returnInfo = new StartGameReturn(scoringMethod, mLastInitGameData.drawCount);
-        return returnInfo;
+        return new StartGameReturn(scoringMethod, mLastInitGameData.drawCount);
     }
 
     public StartGameReturn RestartGame() {
@@ -497,7 +495,7 @@ public class Game : MonoBehaviour {
             
             GameView.ExtraData extraData = new GameView.ExtraData { 
                 deckTraverseCount = 0, 
-                deckTraverseLimit = (int)((scoringMethod == ScoringMethod.STANDARD) ? -1 : ((this.mLastInitGameData.drawCount == 3) ? 3 : 1))
+                deckTraverseLimit = (scoringMethod == ScoringMethod.STANDARD) ? -1 : ((this.mLastInitGameData.drawCount == 3) ? 3 : 1)
             };
             // The stored game data is reused, so the replay deals the identical layout.
             this.LoadGame(this.mLastInitGameData, extraData);
@@ -532,8 +530,7 @@ public class Game : MonoBehaviour {
 
             AppUtils.Upload101WithTab("solitaire_game_replay", string.Empty, StatCode.GetTab(this.mode));
 
-            StartGameReturn returnInfo = new StartGameReturn(scoringMethod, mLastInitGameData.drawCount);
-            return returnInfo;
+            return new StartGameReturn(scoringMethod, mLastInitGameData.drawCount);
         }
         return null;
     }
@@ -1466,7 +1463,7 @@ public class Game : MonoBehaviour {
         float timeElapsed = Mathf.Max(Mathf.Floor(this.mTimer.elapsedTime), 10);
         // The first term falls with the square of the time, so halving the time quadruples it. The
         // second term falls linearly with the move count.
-        return this.score + (int)Mathf.RoundToInt(4000f * 1000f / timeElapsed / timeElapsed + 1000f * 1000f / this.moveCount);
+        return this.score + Mathf.RoundToInt(4000f * 1000f / timeElapsed / timeElapsed + 1000f * 1000f / this.moveCount);
     }
 
     #endregion
