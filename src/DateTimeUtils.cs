@@ -6,9 +6,7 @@ public class DateTimeUtils {
 
     public static System.DateTime JavaTimeStampToDateTime(double javaTimeStamp)
     {
-        System.DateTime dtDateTime = standardDate;
-        dtDateTime = dtDateTime.AddMilliseconds(javaTimeStamp).ToLocalTime();
-        return dtDateTime;
+        return standardDate.AddMilliseconds(javaTimeStamp).ToLocalTime();
     }
 
     public static System.DateTime TimestampToDateTime(int totalSecs)
