@@ -105,7 +105,7 @@ public class Game : MonoBehaviour {
         // One-time global setup runs only for the first instance. Later instances still wire their
         // own view and UI below.
         if (sInstance == null) {
-            AppUtils.SendHostMessage(4400, 0, 0);
+            AppUtils.SendHostMessage(GameConstants.MSG_REQUEST_NEW_VERSION_CONFIG, 0, 0);
             ResourceController.GetInstance();
             LoadAllConfigs();
             sInstance = this;
@@ -155,11 +155,11 @@ public class Game : MonoBehaviour {
         this.AwardForDailyLogin();
         AdManager.GetInstance().TryShowLaunchInterstitial();
         if (Prefs.Instance.GetInt("game_mode") == 1) {
-            StartGameReturn info = this.StartNewGame(GameMode.ONE_RUN);
+            this.StartNewGame(GameMode.ONE_RUN);
         } else if (Prefs.Instance.GetInt("game_mode") == 3) {
-            StartGameReturn info = this.StartNewGame(GameMode.THREE_RUNS);
+            this.StartNewGame(GameMode.THREE_RUNS);
         } else {
-            StartGameReturn info = this.StartNewGame(GameMode.FIVE_RUNS);
+            this.StartNewGame(GameMode.FIVE_RUNS);
         }
         AppUtils.Upload101("solitaire_game_open", string.Empty, "5", StatCode.GetTab(this.mode), true);
     }
@@ -225,8 +225,7 @@ public class Game : MonoBehaviour {
         UnityEngine.Random.InitState(unixTimestamp);
         // The range is 1 to int.MaxValue - 1, because the upper bound of the int overload is
         // exclusive. Zero is never returned.
-        int gameNumber = UnityEngine.Random.Range(1, int.MaxValue);
-        return gameNumber;
+        return UnityEngine.Random.Range(1, int.MaxValue);
     }
 
     private void PushHistoryGame (BasicGameData gameData) {
@@ -454,7 +453,7 @@ public class Game : MonoBehaviour {
 
         GameView.ExtraData extraData = new GameView.ExtraData { 
             deckTraverseCount = 0, 
-            deckTraverseLimit = (int)((this.scoringMethod == ScoringMethod.STANDARD) ? -1 : ((this.mLastInitGameData.drawCount == 3) ? 3 : 1))
+            deckTraverseLimit = (this.scoringMethod == ScoringMethod.STANDARD) ? -1 : ((this.mLastInitGameData.drawCount == 3) ? 3 : 1)
         };
 
         this.LoadGame(mLastInitGameData, extraData);
@@ -467,8 +466,7 @@ public class Game : MonoBehaviour {
 
         this.mode = Mode.Normal;
 
-        StartGameReturn returnInfo = new StartGameReturn(scoringMethod, mLastInitGameData.drawCount);
-        return returnInfo;
+        return new StartGameReturn(scoringMethod, mLastInitGameData.drawCount);
     }
 
     public StartGameReturn RestartGame() {
@@ -497,7 +495,7 @@ public class Game : MonoBehaviour {
             
             GameView.ExtraData extraData = new GameView.ExtraData { 
                 deckTraverseCount = 0, 
-                deckTraverseLimit = (int)((scoringMethod == ScoringMethod.STANDARD) ? -1 : ((this.mLastInitGameData.drawCount == 3) ? 3 : 1))
+                deckTraverseLimit = (scoringMethod == ScoringMethod.STANDARD) ? -1 : ((this.mLastInitGameData.drawCount == 3) ? 3 : 1)
             };
             // The stored game data is reused, so the replay deals the identical layout.
             this.LoadGame(this.mLastInitGameData, extraData);
@@ -532,8 +530,7 @@ public class Game : MonoBehaviour {
 
             AppUtils.Upload101WithTab("solitaire_game_replay", string.Empty, StatCode.GetTab(this.mode));
 
-            StartGameReturn returnInfo = new StartGameReturn(scoringMethod, mLastInitGameData.drawCount);
-            return returnInfo;
+            return new StartGameReturn(scoringMethod, mLastInitGameData.drawCount);
         }
         return null;
     }
@@ -558,7 +555,7 @@ public class Game : MonoBehaviour {
                 soundManager.PlayAudio(1,"concat&draw");
                 AppUtils.Upload101WithTab("solitaire_undo", string.Empty, StatCode.GetTab(this.mode));
                 AppUtils.Upload101WithTab("solitaire_bottom_click", string.Empty,4);
-                AppUtils.UACTrackEvent("solitaire_items_use",3);
+                AppUtils.UACTrackEvent(GameConstants.UAC_EVENT_ITEM_USE, GameConstants.UAC_EVENT_ITEM_USE_COUNT);
             }
         }
     }
@@ -696,7 +693,7 @@ public class Game : MonoBehaviour {
                                 // 2. The base is taken from the current game_mode pref, not from
                                 // the mode the preset was dealt in.
                                 string roundNumberStr = (((this.mLastInitGameData as PresetTableauCardsGameData).presetIndex + 1) - baseNumber).ToString();
-                                AppUtils.Upload101("solitaire_newplayer_round", gameModeProgress.ToString(), roundNumberStr, 2, true);
+                                AppUtils.Upload101("solitaire_newplayer_round", gameModeProgress.ToString(), roundNumberStr, StatCode.TAB_LOSE_PRESET_GAME, true);
                                 print("newplayer lose2");
                             } else {
                                 print("not newplayer lose2");
@@ -720,7 +717,7 @@ public class Game : MonoBehaviour {
                         this.gameView.GiveHint(null);
                         this.gameView.CountDownAutoHint();
                         soundManager.PlayAudio(1,"concat&draw");
-                        AppUtils.UACTrackEvent("solitaire_items_use",3);
+                        AppUtils.UACTrackEvent(GameConstants.UAC_EVENT_ITEM_USE, GameConstants.UAC_EVENT_ITEM_USE_COUNT);
                     }
                 }
                 
@@ -1177,11 +1174,11 @@ public class Game : MonoBehaviour {
                     // This uses the same round mapping as the dead-end report. Result code 1 marks
                     // a win and 2 marks a loss.
                     string roundNumberStr = (((this.mLastInitGameData as PresetTableauCardsGameData).presetIndex + 1) - baseNumber).ToString();
-                    AppUtils.Upload101("solitaire_newplayer_round", gameModeProgress.ToString(), roundNumberStr, 1, true);
+                    AppUtils.Upload101("solitaire_newplayer_round", gameModeProgress.ToString(), roundNumberStr, StatCode.TAB_WIN_PRESET_GAME, true);
                 }
 
                 Prefs.Instance.Save();
-                AppUtils.UACTrackEvent("solitaire_game_win",3);
+                AppUtils.UACTrackEvent(GameConstants.UAC_EVENT_WIN, GameConstants.UAC_EVENT_WIN_COUNT);
             }
             break;
             
@@ -1203,7 +1200,7 @@ public class Game : MonoBehaviour {
                     AppUtils.Upload101 ("solitaire_background_unlock", string.Empty, "2", awardThemeBeans[0].tab, true);
                 }
                 Prefs.Instance.Save();
-                AppUtils.UACTrackEvent("solitaire_game_win",3);
+                AppUtils.UACTrackEvent(GameConstants.UAC_EVENT_WIN, GameConstants.UAC_EVENT_WIN_COUNT);
             }
             break;
         }
@@ -1276,7 +1273,7 @@ public class Game : MonoBehaviour {
 
                 // For example, presetIndex 7 with game_mode 5 gives round 2.
                 string roundNumberStr = (((this.mLastInitGameData as PresetTableauCardsGameData).presetIndex + 1) - baseNumber).ToString();
-                AppUtils.Upload101("solitaire_newplayer_round", gameModeProgress.ToString(), roundNumberStr, 2, true);
+                AppUtils.Upload101("solitaire_newplayer_round", gameModeProgress.ToString(), roundNumberStr, StatCode.TAB_LOSE_PRESET_GAME, true);
 
                 print("newplayer lose");
             }
@@ -1466,7 +1463,7 @@ public class Game : MonoBehaviour {
         float timeElapsed = Mathf.Max(Mathf.Floor(this.mTimer.elapsedTime), 10);
         // The first term falls with the square of the time, so halving the time quadruples it. The
         // second term falls linearly with the move count.
-        return this.score + (int)Mathf.RoundToInt(4000f * 1000f / timeElapsed / timeElapsed + 1000f * 1000f / this.moveCount);
+        return this.score + Mathf.RoundToInt(4000f * 1000f / timeElapsed / timeElapsed + 1000f * 1000f / this.moveCount);
     }
 
     #endregion
@@ -1624,7 +1621,7 @@ public class Game : MonoBehaviour {
     private void HandleMessage(string msg) {
         Message message = Message.Obtain (msg);
         switch (message.what) {
-        case 4402:
+        case GameConstants.NOTIFY_TO_UNITY_NEW_VERSION_RESPONSE_RECEIVED:
         {
             JSONNode msgObj = SimpleJSON.JSON.Parse(message.extra);
             // 检查是否有新版
@@ -1641,7 +1638,7 @@ public class Game : MonoBehaviour {
                     dialog.Dismiss();
                 };
                 dialog.rightCallback = delegate {
-                    AppUtils.SendHostMessage(4403, 0, 0, (string)msgObj["url"]);
+                    AppUtils.SendHostMessage(GameConstants.MSG_GOTO_DOWNLOAD, 0, 0, (string)msgObj["url"]);
                     dialog.Dismiss();
                 };
             } else {
