@@ -71,13 +71,13 @@ public class DialogManager : MonoBehaviour
 
   private void Init()
   {
-    GameObject _foregroundCanvasGO = transform.Find("ForegroundCanvas").gameObject;
-    CanvasScaler scaler = _foregroundCanvasGO.GetComponent<CanvasScaler>();
+    GameObject foregroundCanvasGO = transform.Find("ForegroundCanvas").gameObject;
+    CanvasScaler scaler = foregroundCanvasGO.GetComponent<CanvasScaler>();
     scaler.screenMatchMode = CanvasScaler.ScreenMatchMode.MatchWidthOrHeight;
     scaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
     scaler.referenceResolution = new Vector2(1080, 1920);
     scaler.referencePixelsPerUnit = 100;
-    _foregroundCanvas = _foregroundCanvasGO.GetComponent<Canvas>();
+    _foregroundCanvas = foregroundCanvasGO.GetComponent<Canvas>();
     _foregroundCanvas.renderMode = RenderMode.ScreenSpaceCamera;
     _foregroundCanvas.worldCamera = Camera.main;
     _foregroundCanvas.sortingLayerID = SortingLayer.NameToID("Dialogs");
@@ -180,9 +180,9 @@ public class DialogManager : MonoBehaviour
 
   public void CloseAll()
   {
-    DialogController[] array = new DialogController[_dialogList.Count];
-    _dialogList.CopyTo(array);
-    foreach (var dialog in array)
+    DialogController[] dialogsCopy = new DialogController[_dialogList.Count];
+    _dialogList.CopyTo(dialogsCopy);
+    foreach (var dialog in dialogsCopy)
     {
       dialog.Dismiss();
     }
