@@ -299,17 +299,17 @@ public class DialogGameResultController : DialogController
   /// </summary>
   private bool HasReward()
   {
-    string mGetRewardDateLast = Prefs.Instance.GetString("get_reward_time_last");
-    string mGetRewardDateString = string.Format("{0}{1:D2}{2:D2}", mGetRewardDate.Year, mGetRewardDate.Month, mGetRewardDate.Day);
-    int mGetRewardCountDaily = Prefs.Instance.GetInt("get_reward_count_daily");
+    string lastRewardDate = Prefs.Instance.GetString("get_reward_time_last");
+    string rewardDateString = string.Format("{0}{1:D2}{2:D2}", mGetRewardDate.Year, mGetRewardDate.Month, mGetRewardDate.Day);
+    int rewardCountDaily = Prefs.Instance.GetInt("get_reward_count_daily");
 
     if (AdManager.GetInstance().IsAdEvaded())
     {
       return Prefs.Instance.GetInt("get_reward_count_free") < 2;
     }
     return Prefs.Instance.GetInt("get_reward_count_free") < 2
-      || mGetRewardCountDaily < 3
-      || !mGetRewardDateLast.Equals(mGetRewardDateString);
+      || rewardCountDaily < 3
+      || !lastRewardDate.Equals(rewardDateString);
   }
 
   private bool IsVideoNeeded()
