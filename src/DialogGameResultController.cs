@@ -573,22 +573,18 @@ public class DialogGameResultController : DialogController
       case Game.Mode.Normal:
         Game.StartGameReturn startGameReturn;
         // to mode
-        int gameModeType = 0;
 
         // The game_mode pref maps 1 to one run, 3 to three runs, and any other value to five runs.
-        if (Prefs.Instance.GetInt("game_mode") == 1)
+        if (Prefs.Instance.GetInt(Prefs.KEY_GAME_MODE) == (int)GameMode.ONE_RUN)
         {
-          gameModeType = 1;
           startGameReturn = game.StartNewGame(GameMode.ONE_RUN);
         }
-        else if (Prefs.Instance.GetInt("game_mode") == 3)
+        else if (Prefs.Instance.GetInt(Prefs.KEY_GAME_MODE) == (int)GameMode.THREE_RUNS)
         {
-          gameModeType = 2;
           startGameReturn = game.StartNewGame(GameMode.THREE_RUNS);
         }
         else
         {
-          gameModeType = 3;
           startGameReturn = game.StartNewGame(GameMode.FIVE_RUNS);
         }
         // A null result means no game was started, so nothing is uploaded.
