@@ -528,23 +528,23 @@ public class DialogGameResultController : DialogController
     int ret;
 
     // basics
-    int tw = Prefs.Instance.GetInt("total_win_token");
-    int vw = Prefs.Instance.GetInt("valid_win_token");
-    ++tw;
+    int totalWins = Prefs.Instance.GetInt("total_win_token");
+    int validWins = Prefs.Instance.GetInt("valid_win_token");
+    ++totalWins;
 
     // next chest info
     string[] chestTag = new string[] { "daily_chest_3", "daily_chest_5", "daily_chest_7" };
     int[] chestEvery = new int[] { 3, 5, 7 };
 
-    if (vw < chestEvery[chestEvery.Length - 1])
+    if (validWins < chestEvery[chestEvery.Length - 1])
     {
-      ++vw;
+      ++validWins;
 
       ret = 1; // valid win
 
       for (int i = 0; i < chestEvery.Length; ++i)
       {
-        if (vw == chestEvery[i])
+        if (validWins == chestEvery[i])
         {
           Prefs.Instance.SetInt(chestTag[i], 1);
           break;
@@ -559,8 +559,8 @@ public class DialogGameResultController : DialogController
     // save results
     DailyChallengeRecords.Instance.AddRecord(game.year, game.month, game.day);
     DailyChallengeRecords.Instance.OutputToPrefs();
-    Prefs.Instance.SetInt("total_win_token", tw);
-    Prefs.Instance.SetInt("valid_win_token", vw);
+    Prefs.Instance.SetInt("total_win_token", totalWins);
+    Prefs.Instance.SetInt("valid_win_token", validWins);
     Prefs.Instance.Save();
 
     return ret;
