@@ -133,7 +133,7 @@ public class DialogGameResultController : DialogController
 
     (hasReward ?
       buttonGetRewardOfResult :
-      (game.mode == Game.Mode.Normal ? buttonNewGameOfResult : buttonCompleteOfResult)).gameObject.SetActive(true);
+      (game.mode == Game.Mode.Normal ? buttonNewGameOfResult : buttonCompleteOfResult)).SetActive(true);
 
     // fill text fields
     _textMove.text = string.Format("{0}", move);
