@@ -121,11 +121,11 @@ public class DialogGameController : DialogController
             // player.
             AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-            AndroidJavaObject obj = activity.Call<AndroidJavaObject>("getAdObject", AdManager.GetInstance().GetAdVmid(AdManager.AdEntry.GameMenu));
-            print("adobj is null = " + (obj == null));
-            if (obj != null)
+            AndroidJavaObject adObject = activity.Call<AndroidJavaObject>("getAdObject", AdManager.GetInstance().GetAdVmid(AdManager.AdEntry.GameMenu));
+            print("adobj is null = " + (adObject == null));
+            if (adObject != null)
             {
-                string adClassName = obj.Call<AndroidJavaObject>("getClass").Call<string>("getCanonicalName");
+                string adClassName = adObject.Call<AndroidJavaObject>("getClass").Call<string>("getCanonicalName");
                 print("ad class name = " + adClassName);
                 if (adClassName.Contains("facebook"))
                 {
