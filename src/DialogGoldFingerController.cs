@@ -22,9 +22,9 @@ public class DialogGoldFingerController : DialogController
       {
         try
         {
-          AndroidJavaClass FORCE_ENABLE_GOLDEN_FINGER_FOR_EVEN_VERSION = new AndroidJavaClass("com.jalmedex.card.solitairefree.BuildConfig");
-          _allowGoldFinger = FORCE_ENABLE_GOLDEN_FINGER_FOR_EVEN_VERSION.GetStatic<bool>("FORCE_ENABLE_GOLDEN_FINGER_FOR_EVEN_VERSION");
-          print("FORCE_ENABLE_GOLDEN_FINGER_FOR_EVEN_VERSION = " + FORCE_ENABLE_GOLDEN_FINGER_FOR_EVEN_VERSION.GetStatic<bool>("FORCE_ENABLE_GOLDEN_FINGER_FOR_EVEN_VERSION"));
+          AndroidJavaClass buildConfig = new AndroidJavaClass("com.jalmedex.card.solitairefree.BuildConfig");
+          _allowGoldFinger = buildConfig.GetStatic<bool>("FORCE_ENABLE_GOLDEN_FINGER_FOR_EVEN_VERSION");
+          print("FORCE_ENABLE_GOLDEN_FINGER_FOR_EVEN_VERSION = " + buildConfig.GetStatic<bool>("FORCE_ENABLE_GOLDEN_FINGER_FOR_EVEN_VERSION"));
         }
         catch (Exception e)
         {
