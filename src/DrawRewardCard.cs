@@ -109,10 +109,10 @@ public class DrawRewardCard : MonoBehaviour {
 
         var flipSelectedCard = new ActionRunFlip(this, selectedCard.transform, new Vector3(0, 90, 0), 0.5f);
         if (shouldShowUnselectedCards) {
-            var flipure = new ActionRunCallFunc(this, () => {
+            var flipUnrevealed = new ActionRunCallFunc(this, () => {
                 FlipUnrevealedCards();
             });
-            new ActionRunSequence(this, new ActionRun[] {flipSelectedCard, new ActionRunWait(this, 0.5f), flipure}).Run();
+            new ActionRunSequence(this, new ActionRun[] {flipSelectedCard, new ActionRunWait(this, 0.5f), flipUnrevealed}).Run();
         } else {
             var fade = new ActionRunCallFunc(this, () => {
                 FadeOutUnSelectedCards();
