@@ -15,7 +15,7 @@ public class CaptureScreenShot : MonoBehaviour {
 	/// from the active GUI skin, which exists only inside OnGUI.
 	/// </summary>
 	private GUIStyle buttonStyle;
-	private GUIStyle LabelStyle;
+	private GUIStyle labelStyle;
 	private GUIStyle textStyle;
 	private string filename = string.Empty;
 	private bool takingShot;
@@ -23,7 +23,7 @@ public class CaptureScreenShot : MonoBehaviour {
 	private void InitStyles(){
 		buttonStyle = new GUIStyle("button")
 		                           {fontSize = FONT_SIZE, padding = new RectOffset(20,20,20,20)};
-		LabelStyle = new GUIStyle() {fontSize = FONT_SIZE};
+		labelStyle = new GUIStyle() {fontSize = FONT_SIZE};
 		textStyle = new GUIStyle("textField"){ fontSize = FONT_SIZE };
 	}
 
@@ -34,7 +34,7 @@ public class CaptureScreenShot : MonoBehaviour {
 		// The controls are not drawn while a shot is pending, which keeps them out of the captured
 		// frame.
 		if (!takingShot) {
-			GUILayout.Label ("Filename", LabelStyle);
+			GUILayout.Label ("Filename", labelStyle);
 			filename = GUILayout.TextField (filename, textStyle);
 			// The button is drawn only when a filename is entered. The filename is used as typed,
 			// with no extension added.
