@@ -133,7 +133,7 @@ public class DialogGameResultController : DialogController
 
     (hasReward ?
       buttonGetRewardOfResult :
-      (game.mode == Game.Mode.Normal ? buttonNewGameOfResult : buttonCompleteOfResult)).gameObject.SetActive(true);
+      (game.mode == Game.Mode.Normal ? buttonNewGameOfResult : buttonCompleteOfResult)).SetActive(true);
 
     // fill text fields
     _textMove.text = string.Format("{0}", move);
@@ -299,17 +299,17 @@ public class DialogGameResultController : DialogController
   /// </summary>
   private bool HasReward()
   {
-    string mGetRewardDateLast = Prefs.Instance.GetString("get_reward_time_last");
-    string mGetRewardDateString = string.Format("{0}{1:D2}{2:D2}", mGetRewardDate.Year, mGetRewardDate.Month, mGetRewardDate.Day);
-    int mGetRewardCountDaily = Prefs.Instance.GetInt("get_reward_count_daily");
+    string lastRewardDate = Prefs.Instance.GetString("get_reward_time_last");
+    string rewardDateString = string.Format("{0}{1:D2}{2:D2}", mGetRewardDate.Year, mGetRewardDate.Month, mGetRewardDate.Day);
+    int rewardCountDaily = Prefs.Instance.GetInt("get_reward_count_daily");
 
     if (AdManager.GetInstance().IsAdEvaded())
     {
       return Prefs.Instance.GetInt("get_reward_count_free") < 2;
     }
     return Prefs.Instance.GetInt("get_reward_count_free") < 2
-      || mGetRewardCountDaily < 3
-      || !mGetRewardDateLast.Equals(mGetRewardDateString);
+      || rewardCountDaily < 3
+      || !lastRewardDate.Equals(rewardDateString);
   }
 
   private bool IsVideoNeeded()
@@ -528,23 +528,23 @@ public class DialogGameResultController : DialogController
     int ret;
 
     // basics
-    int tw = Prefs.Instance.GetInt("total_win_token");
-    int vw = Prefs.Instance.GetInt("valid_win_token");
-    ++tw;
+    int totalWins = Prefs.Instance.GetInt("total_win_token");
+    int validWins = Prefs.Instance.GetInt("valid_win_token");
+    ++totalWins;
 
     // next chest info
     string[] chestTag = new string[] { "daily_chest_3", "daily_chest_5", "daily_chest_7" };
     int[] chestEvery = new int[] { 3, 5, 7 };
 
-    if (vw < chestEvery[chestEvery.Length - 1])
+    if (validWins < chestEvery[chestEvery.Length - 1])
     {
-      ++vw;
+      ++validWins;
 
       ret = 1; // valid win
 
       for (int i = 0; i < chestEvery.Length; ++i)
       {
-        if (vw == chestEvery[i])
+        if (validWins == chestEvery[i])
         {
           Prefs.Instance.SetInt(chestTag[i], 1);
           break;
@@ -559,8 +559,8 @@ public class DialogGameResultController : DialogController
     // save results
     DailyChallengeRecords.Instance.AddRecord(game.year, game.month, game.day);
     DailyChallengeRecords.Instance.OutputToPrefs();
-    Prefs.Instance.SetInt("total_win_token", tw);
-    Prefs.Instance.SetInt("valid_win_token", vw);
+    Prefs.Instance.SetInt("total_win_token", totalWins);
+    Prefs.Instance.SetInt("valid_win_token", validWins);
     Prefs.Instance.Save();
 
     return ret;
@@ -573,22 +573,18 @@ public class DialogGameResultController : DialogController
       case Game.Mode.Normal:
         Game.StartGameReturn startGameReturn;
         // to mode
-        int gameModeType = 0;
 
         // The game_mode pref maps 1 to one run, 3 to three runs, and any other value to five runs.
-        if (Prefs.Instance.GetInt("game_mode") == 1)
+        if (Prefs.Instance.GetInt(Prefs.KEY_GAME_MODE) == (int)GameMode.ONE_RUN)
         {
-          gameModeType = 1;
           startGameReturn = game.StartNewGame(GameMode.ONE_RUN);
         }
-        else if (Prefs.Instance.GetInt("game_mode") == 3)
+        else if (Prefs.Instance.GetInt(Prefs.KEY_GAME_MODE) == (int)GameMode.THREE_RUNS)
         {
-          gameModeType = 2;
           startGameReturn = game.StartNewGame(GameMode.THREE_RUNS);
         }
         else
         {
-          gameModeType = 3;
           startGameReturn = game.StartNewGame(GameMode.FIVE_RUNS);
         }
         // A null result means no game was started, so nothing is uploaded.
