@@ -1,5 +1,5 @@
 // Part of the engine stand-in: Unity's scene and prefab deserializer. It reads the plain view format of
-// shared/design.md (one GameObject a line, its components with field values, children indented) and builds
+// Assets/ (see README; one GameObject a line, its components with field values, children indented) and builds
 // the object tree, as prefabs (asset trees, for Resources) or as the live objects of a scene.
 using System;
 using System.Collections;
