@@ -140,10 +140,10 @@ public class ThemeStore : MonoBehaviour {
 	/// code plus one.
 	/// </summary>
 	void RequestRefreshAll() {
-		AppUtils.SendHostMessage(4500, 0, 0);
-		AppUtils.SendHostMessage(4506, 0, 0);
-		AppUtils.SendHostMessage(4504, 0, 0);
-		AppUtils.SendHostMessage(4502, 0, 0);
+		AppUtils.SendHostMessage(GameConstants.MSG_REQUEST_INNER_STORE_BG, 0, 0);
+		AppUtils.SendHostMessage(GameConstants.MSG_REQUEST_INNER_STORE_CARD_B, 0, 0);
+		AppUtils.SendHostMessage(GameConstants.MSG_REQUEST_INNER_STORE_CARD_F, 0, 0);
+		AppUtils.SendHostMessage(GameConstants.MSG_REQUEST_INNER_STORE_THEME, 0, 0);
 	}
 
 	/// <summary>
@@ -166,28 +166,28 @@ public class ThemeStore : MonoBehaviour {
 		string versionKey = string.Empty;
 
 		switch (message.what) {
-		case 4501 :
+		case GameConstants.MSG_RESULT_INNER_STORE_BG :
 			this.backdropData = beanResult;
 			type = ThemeConfigType.Backdrop;
 			unseenKey = "unseen_new_backdrop_count";
 			unseenChangeTopic = "unseen_backdrop_change";
 			versionKey = "store_version_backdrop";
 			break;
-		case 4503 :
+		case GameConstants.MSG_RESULT_INNER_STORE_THEME :
 			this.themeData = beanResult;
 			type = ThemeConfigType.MainTheme;
 			versionKey = "store_version_theme";
 			unseenKey = "unseen_new_theme_count";
 			unseenChangeTopic = "unseen_theme_change";
 			break;
-		case 4505 :
+		case GameConstants.MSG_RESULT_INNER_STORE_CARD_F :
 			this.cardFaceData = beanResult;
 			type = ThemeConfigType.CardFace;
 			unseenKey = "unseen_new_cardface_count";
 			unseenChangeTopic = "unseen_cardface_change";
 			versionKey = "store_version_cardface";
 			break;
-		case 4507 :
+		case GameConstants.MSG_RESULT_INNER_STORE_CARD_B :
 			this.cardBackData = beanResult;
 			type = ThemeConfigType.CardBack;
 			unseenKey = "unseen_new_cardback_count";
@@ -232,16 +232,16 @@ public class ThemeStore : MonoBehaviour {
 		int downloadType = -1;
 		switch (type) {
 		case ThemeConfigType.Backdrop :
-			downloadType = 4500;
+			downloadType = GameConstants.MSG_REQUEST_INNER_STORE_BG;
 			break;
 		case ThemeConfigType.CardBack :
-			downloadType = 4506;
+			downloadType = GameConstants.MSG_REQUEST_INNER_STORE_CARD_B;
 			break;
 		case ThemeConfigType.CardFace :
-			downloadType = 4504;
+			downloadType = GameConstants.MSG_REQUEST_INNER_STORE_CARD_F;
 			break;
 		case ThemeConfigType.MainTheme :
-			downloadType = 4502;
+			downloadType = GameConstants.MSG_REQUEST_INNER_STORE_THEME;
 			break;
 		default :
 			downloadType = -1;
@@ -318,7 +318,7 @@ public class ThemeStore : MonoBehaviour {
 			}
 		});
 		// 默认的Theme 置于第一位。
-		int idx = resource.FindIndex(obj => obj.id == 1000000);
+		int idx = resource.FindIndex(obj => obj.id == GameTheme.DEFAULT_THEME_ID);
 		if (idx >= 0 && idx < resource.Count) {
 			ThemeBean defTheme = resource[idx];
 			resource.RemoveAt(idx);
