@@ -234,9 +234,8 @@ public class AppUtils {
         get {
             var currentActivity = new AndroidJavaClass("com.unity3d.player.UnityPlayer")
                 .GetStatic<AndroidJavaObject>("currentActivity");
-            var instance = new AndroidJavaClass("com.jalmedex.card.outside.AbtestSdk")
+            return new AndroidJavaClass("com.jalmedex.card.outside.AbtestSdk")
                 .CallStatic<int>("getBotBannerConfig", currentActivity);
-            return instance;
         }
     }
 
@@ -281,9 +280,8 @@ public class AppUtils {
     public static int GetAppInstallTimeHour() {
         var currentActivity = new AndroidJavaClass("com.unity3d.player.UnityPlayer")
             .GetStatic<AndroidJavaObject>("currentActivity");
-        var hours = new AndroidJavaClass("com.jalmedex.card.util.AppUtil")
+        return new AndroidJavaClass("com.jalmedex.card.util.AppUtil")
             .CallStatic<int>("getAppInstallTimeHour", currentActivity);
-        return hours;
     }
 
     public static void SendFeedBack(string content) {
