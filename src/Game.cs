@@ -154,9 +154,9 @@ public class Game : MonoBehaviour {
     private void ShowLaunchInterstitialAndStartGame() {
         this.AwardForDailyLogin();
         AdManager.GetInstance().TryShowLaunchInterstitial();
-        if (Prefs.Instance.GetInt("game_mode") == 1) {
+        if (Prefs.Instance.GetInt(Prefs.KEY_GAME_MODE) == (int)GameMode.ONE_RUN) {
             this.StartNewGame(GameMode.ONE_RUN);
-        } else if (Prefs.Instance.GetInt("game_mode") == 3) {
+        } else if (Prefs.Instance.GetInt(Prefs.KEY_GAME_MODE) == (int)GameMode.THREE_RUNS) {
             this.StartNewGame(GameMode.THREE_RUNS);
         } else {
             this.StartNewGame(GameMode.FIVE_RUNS);
@@ -448,7 +448,7 @@ public class Game : MonoBehaviour {
         this.mLastInitGameData = this.GenerateGameData(gm);
         // drawMode stores the game_mode pref, 1, 3 or 5, and not drawCount. RestartGame relies on
         // it to choose the GameMode.
-        this.mLastInitGameData.drawMode = Prefs.Instance.GetInt("game_mode");
+        this.mLastInitGameData.drawMode = Prefs.Instance.GetInt(Prefs.KEY_GAME_MODE);
         PushHistoryGame(mLastInitGameData);
 
         GameView.ExtraData extraData = new GameView.ExtraData { 
@@ -503,20 +503,20 @@ public class Game : MonoBehaviour {
             // Only Normal mode writes game_mode back, so a daily replay never changes the player's
             // chosen mode.
             if (this.mode == Mode.Normal) {
-                if (this.mLastInitGameData.drawMode == 1) {
-                    Prefs.Instance.SetInt("game_mode", 1);
+                if (this.mLastInitGameData.drawMode == (int)GameMode.ONE_RUN) {
+                    Prefs.Instance.SetInt(Prefs.KEY_GAME_MODE, (int)GameMode.ONE_RUN);
                     this.gameView.StartGame(GameMode.ONE_RUN);
-                } else if (this.mLastInitGameData.drawMode == 3) {
-                    Prefs.Instance.SetInt("game_mode", 3);
+                } else if (this.mLastInitGameData.drawMode == (int)GameMode.THREE_RUNS) {
+                    Prefs.Instance.SetInt(Prefs.KEY_GAME_MODE, (int)GameMode.THREE_RUNS);
                     this.gameView.StartGame(GameMode.THREE_RUNS);
                 } else {
-                    Prefs.Instance.SetInt("game_mode", 5);
+                    Prefs.Instance.SetInt(Prefs.KEY_GAME_MODE, (int)GameMode.FIVE_RUNS);
                     this.gameView.StartGame(GameMode.FIVE_RUNS);
                 }
             } else {
-                if (this.mLastInitGameData.drawMode == 1) {
+                if (this.mLastInitGameData.drawMode == (int)GameMode.ONE_RUN) {
                     this.gameView.StartGame(GameMode.ONE_RUN);
-                } else if (this.mLastInitGameData.drawMode == 3) {
+                } else if (this.mLastInitGameData.drawMode == (int)GameMode.THREE_RUNS) {
                     this.gameView.StartGame(GameMode.THREE_RUNS);
                 } else {
                     this.gameView.StartGame(GameMode.FIVE_RUNS);
@@ -652,12 +652,12 @@ public class Game : MonoBehaviour {
                     } else {
                         if (this.mode == Mode.Normal) {
                             DialogTwoButtonsController.Show ("NO USEFUL MOVE DETECTED.", "NEW GAME", DialogTwoButtonsController.ButtonColor.GREEN, "REPLAY", DialogTwoButtonsController.ButtonColor.YELLOW, delegate(DialogController dialog) {
-                                if(Prefs.Instance.GetInt("game_mode")==1) {
+                                if(Prefs.Instance.GetInt(Prefs.KEY_GAME_MODE)==(int)GameMode.ONE_RUN) {
                                     StartGameReturn info = this.StartNewGame (GameMode.ONE_RUN);
                                     if (info != null) {
                                         AppUtils.Upload101("solitaire_game_open", string.Empty, "2", StatCode.GetTab(this.mode), true);
                                     }
-                                } else if(Prefs.Instance.GetInt("game_mode")==3) {
+                                } else if(Prefs.Instance.GetInt(Prefs.KEY_GAME_MODE)==(int)GameMode.THREE_RUNS) {
                                     StartGameReturn info = this.StartNewGame (GameMode.THREE_RUNS);
                                     if (info != null) {
                                         AppUtils.Upload101("solitaire_game_open", string.Empty, "2", StatCode.GetTab(this.mode), true);
@@ -676,7 +676,7 @@ public class Game : MonoBehaviour {
                             });
 
                             if (this.mLastInitGameData is PresetTableauCardsGameData) {
-                                int gameModeProgress = Prefs.Instance.GetInt("game_mode");
+                                int gameModeProgress = Prefs.Instance.GetInt(Prefs.KEY_GAME_MODE);
 
                                 int baseNumber = 0;
 
@@ -1159,7 +1159,7 @@ public class Game : MonoBehaviour {
                     OwnedItems.GetInstance().OutputToPrefs();
                 }
                 if (this.mLastInitGameData is PresetTableauCardsGameData) {
-                    int gameModeProgress = Prefs.Instance.GetInt("game_mode");
+                    int gameModeProgress = Prefs.Instance.GetInt(Prefs.KEY_GAME_MODE);
 
                     int baseNumber = 0;
 
@@ -1227,12 +1227,12 @@ public class Game : MonoBehaviour {
             if (this.mode == Mode.Normal) {
                 DialogTwoButtonsController.Show ("NO USEFUL MOVE DETECTED.", "NEW GAME", DialogTwoButtonsController.ButtonColor.GREEN, "REPLAY", DialogTwoButtonsController.ButtonColor.YELLOW,
                                                  delegate(DialogController dialog) {
-                                                    if(Prefs.Instance.GetInt("game_mode")==1) {
+                                                    if(Prefs.Instance.GetInt(Prefs.KEY_GAME_MODE)==(int)GameMode.ONE_RUN) {
                                                         StartGameReturn info = this.StartNewGame (GameMode.ONE_RUN);
                                                         if (info != null) {
                                                             AppUtils.Upload101("solitaire_game_open", string.Empty, "2", StatCode.GetTab(this.mode), true);
                                                         }
-                                                    } else if(Prefs.Instance.GetInt("game_mode")==3) {
+                                                    } else if(Prefs.Instance.GetInt(Prefs.KEY_GAME_MODE)==(int)GameMode.THREE_RUNS) {
                                                         StartGameReturn info = this.StartNewGame (GameMode.THREE_RUNS);
                                                         if (info != null) {
                                                             AppUtils.Upload101("solitaire_game_open", string.Empty, "2", StatCode.GetTab(this.mode), true);
@@ -1259,7 +1259,7 @@ public class Game : MonoBehaviour {
                 }, null);
             }
             if (this.mLastInitGameData is PresetTableauCardsGameData) {
-                int gameModeProgress = Prefs.Instance.GetInt("game_mode");
+                int gameModeProgress = Prefs.Instance.GetInt(Prefs.KEY_GAME_MODE);
 
                 int baseNumber = 0;
 
@@ -1660,12 +1660,12 @@ public class Game : MonoBehaviour {
         if (this.mode == Mode.Normal) {
             DialogTwoButtonsController.Show ("NO USEFUL MOVE DETECTED.", "NEW GAME", DialogTwoButtonsController.ButtonColor.GREEN, "REPLAY", DialogTwoButtonsController.ButtonColor.YELLOW,
                                              delegate(DialogController dialog) {
-                                                 if(Prefs.Instance.GetInt("game_mode")==1) {
+                                                 if(Prefs.Instance.GetInt(Prefs.KEY_GAME_MODE)==(int)GameMode.ONE_RUN) {
                                                      StartGameReturn info = this.StartNewGame (GameMode.ONE_RUN);
                                                      if (info != null) {
                                                          AppUtils.Upload101("solitaire_game_open", string.Empty, "2", StatCode.GetTab(this.mode), true);
                                                      }
-                                                 } else if(Prefs.Instance.GetInt("game_mode")==3) {
+                                                 } else if(Prefs.Instance.GetInt(Prefs.KEY_GAME_MODE)==(int)GameMode.THREE_RUNS) {
                                                      StartGameReturn info = this.StartNewGame (GameMode.THREE_RUNS);
                                                      if (info != null) {
                                                          AppUtils.Upload101("solitaire_game_open", string.Empty, "2", StatCode.GetTab(this.mode), true);
