@@ -202,12 +202,12 @@ public class StatCode {
     /// </summary>
     public static int GetTab(Game.Mode mode) {
         if (mode == Game.Mode.Normal) {
-            switch (Prefs.Instance.GetInt("game_mode")) {
-                case 1:
+            switch (Prefs.Instance.GetInt(Prefs.KEY_GAME_MODE)) {
+                case (int)GameMode.ONE_RUN:
                     return TAB_WIN_PRESET_GAME;
-                case 3:
+                case (int)GameMode.THREE_RUNS:
                     return TAB_LOSE_PRESET_GAME;
-                case 5:
+                case (int)GameMode.FIVE_RUNS:
                     return 3;
             }
         } else {
