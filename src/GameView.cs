@@ -152,7 +152,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         {
             if (tableau[i].Count != 0)
             {
-                int cardId = mCards[(int)ContainerType.TABLEAU][i][0].id;
+                int cardId = tableau[i][0].id;
                 if (IsCardMovable(cardId))
                 {
                     CardPosition pos = new CardPosition(ContainerType.TABLEAU, i, 0);
@@ -2259,10 +2259,10 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                         {
                             // The two nested searches differ only in their filter: first face-down
                             // cards, then covered ones. The lowest card number wins.
-                            int originLastCardsuitColor = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suitColor;
-                            int targetLastCardsuitColor = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).toPosition.col][targetRow].suitColor;
-                            int originLastCardsuits = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suit;
-                            int targetLastCardsuits = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).toPosition.col][targetRow].suit;
+                            int originLastCardsuitColor = (int)tableau[((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suitColor;
+                            int targetLastCardsuitColor = (int)tableau[((MoveData)operation.data).toPosition.col][targetRow].suitColor;
+                            int originLastCardsuits = (int)tableau[((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suit;
+                            int targetLastCardsuits = (int)tableau[((MoveData)operation.data).toPosition.col][targetRow].suit;
                             if (curGameMode == GameMode.THREE_RUNS && originLastCardsuitColor != targetLastCardsuitColor)
                             {
                                 continue;
@@ -2287,7 +2287,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             {
                 for (int j = 0; j < tableau[i].Count; j++)
                 {
-                    int cardId = mCards[(int)ContainerType.TABLEAU][i][j].id;
+                    int cardId = tableau[i][j].id;
                     if (!IsCardMovable(cardId))
                     {
                         var pos = new CardPosition(ContainerType.TABLEAU, i, j);
@@ -2297,10 +2297,10 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                             int targetRow = ((MoveData)operation.data).toPosition.row - 1;
                             if (targetRow >= 0)
                             {
-                                int originLastCardsuitColor = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suitColor;
-                                int targetLastCardsuitColor = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).toPosition.col][targetRow].suitColor;
-                                int originLastCardsuits = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suit;
-                                int targetLastCardsuits = (int)mCards[(int)ContainerType.TABLEAU][((MoveData)operation.data).toPosition.col][targetRow].suit;
+                                int originLastCardsuitColor = (int)tableau[((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suitColor;
+                                int targetLastCardsuitColor = (int)tableau[((MoveData)operation.data).toPosition.col][targetRow].suitColor;
+                                int originLastCardsuits = (int)tableau[((MoveData)operation.data).fromPosition.col][((MoveData)operation.data).fromPosition.row].suit;
+                                int targetLastCardsuits = (int)tableau[((MoveData)operation.data).toPosition.col][targetRow].suit;
                                 if (curGameMode == GameMode.THREE_RUNS && originLastCardsuitColor != targetLastCardsuitColor)
                                 {
                                     continue;
@@ -3066,7 +3066,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         }
         for (int i = deck.Length - 1; i >= 0; --i)
         {
-            int cardCount = mCards[(int)ContainerType.DECK][i].Count;
+            int cardCount = deck[i].Count;
             if (cardCount != 0)
             {
                 if (position.containerType == ContainerType.DECK && cardCount - 1 == position.row && i == position.col)
@@ -3092,9 +3092,9 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
 
         for (int col = tableau.Length - 1; col >= 0; --col)
         {
-            if (mCards[(int)ContainerType.TABLEAU][col].Count != 0
-                && IsCardMovable(mCards[(int)ContainerType.TABLEAU][col][0].id)
-                && mCards[(int)ContainerType.TABLEAU][col][0].cardNumber == (int)CardModel.CardNumber.NUM_K)
+            if (tableau[col].Count != 0
+                && IsCardMovable(tableau[col][0].id)
+                && tableau[col][0].cardNumber == (int)CardModel.CardNumber.NUM_K)
             {
                 CardPosition position = new CardPosition(ContainerType.TABLEAU, col, 0);
                 Operation operation = new Operation(Operation.Type.ELIMINATE, new MoveData(position, position));
@@ -3103,9 +3103,9 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         }
         for (int i = deck.Length - 1; i >= 0; --i)
         {
-            int cardCount = mCards[(int)ContainerType.DECK][i].Count;
+            int cardCount = deck[i].Count;
             if (cardCount != 0
-                && mCards[(int)ContainerType.DECK][i][cardCount - 1].cardNumber == (int)CardModel.CardNumber.NUM_K)
+                && deck[i][cardCount - 1].cardNumber == (int)CardModel.CardNumber.NUM_K)
             {
                 CardPosition position = new CardPosition(ContainerType.DECK, i, cardCount - 1);
                 Operation operation = new Operation(Operation.Type.ELIMINATE, new MoveData(position, position));
@@ -3114,8 +3114,8 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         }
         for (int col = tableau.Length - 1; col >= 0; --col)
         {
-            if (mCards[(int)ContainerType.TABLEAU][col].Count != 0
-                && IsCardMovable(mCards[(int)ContainerType.TABLEAU][col][0].id))
+            if (tableau[col].Count != 0
+                && IsCardMovable(tableau[col][0].id))
             {
                 CardPosition position = new CardPosition(ContainerType.TABLEAU, col, 0);
                 Operation operation = TryGenerateEliminateOperation(position);
@@ -3126,7 +3126,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             }
         }
         // A draw hint is offered while the stock has cards or a recycle is left.
-        if (mCards[(int)ContainerType.DECK][0].Count != 0
+        if (deck[0].Count != 0
             || drawCardsCount != 0)
         {
             Operation operation = new Operation(
